@@ -1,0 +1,67 @@
+using SimRaceTool.SDK;
+using System.Net;
+using System.Net.Sockets;
+
+namespace RacingControl.Desktop.Models
+{
+    internal class ForzaMotorDataReceiver : GameDataReceiver
+    {
+        /// <summary>
+        /// Same loopback port 20777 as the other receivers; only one of them can be constructed at
+        /// once.
+        /// </summary>
+        readonly UdpClient UDP = new UdpClient(new IPEndPoint(IPAddress.Parse("127.0.0.1"), 20777));
+        readonly CancellationTokenSource cts = new CancellationTokenSource();
+
+        public override async void Start()
+        {
+            while (!cts.IsCancellationRequested)
+            {
+                try
+                {
+                    var result = await UDP.ReceiveAsync(cts.Token);
+                    var receivedResults = result.Buffer;
+
+                    // Reads reach byte 307, so a non-empty packet shorter than 308 bytes throws
+                    // out of the loop.
+                    if (receivedResults.Length != 0)
+                    {
+                        Data.MaxRPM = (short)BitConverter.ToSingle(receivedResults, 8);
+                        Data.EngineRPM = (short)BitConverter.ToSingle(receivedResults, 16);
+                        // Metres per second times 3.6 gives km/h: 20 m/s becomes 72.
+                        Data.Speed = (short)(BitConverter.ToSingle(receivedResults, 244) * 3.6f);
+
+                        // The cast binds before the multiply, so seconds are truncated to whole
+                        // seconds first: 83.7 s becomes 83000, not 83700.
+                        Data.BestTime = (int)BitConverter.ToSingle(receivedResults, 284) * 1000;
+                        Data.LastTime = (int)BitConverter.ToSingle(receivedResults, 288) * 1000;
+                        Data.LapTime = (int)BitConverter.ToSingle(receivedResults, 292) * 1000;
+                        // Lap is read as 16 bits and cut to a byte, so lap 256 would read as 0.
+                        Data.Lap = (byte)BitConverter.ToUInt16(receivedResults, 300);
+                        Data.Position = (byte)(receivedResults[302]);
+                        Data.Gear = receivedResults[307];
+
+                        DataReceived?.Invoke(Data);
+
+                    }
+                }
+                catch (OperationCanceledException)
+                {
+                    break;
+                }
+            }
+        }
+
+        public override void Stop()
+        {
+            // Cancel first so the awaited receive ends with OperationCanceledException rather than
+            // a socket error.
+            cts.Cancel();
+            cts.Dispose();
+
+            UDP.Close();
+            UDP.Dispose();
+
+        }
+    }
+}

@@ -1,0 +1,60 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+
+using RacingControl.Desktop.Events;
+using RacingControl.Desktop.ViewModels;
+
+namespace RacingControl.Desktop.Pages;
+
+/// <summary>
+/// Interaction logic for WheelButtonsPage.xaml
+/// </summary>
+public partial class WheelButtonsPage : Page
+{
+    readonly WheelButtonsViewModel ViewModel;
+
+    public WheelButtonsPage()
+    {
+        InitializeComponent();
+
+        // The view model comes from the markup DataContext, so it must be set before this cast.
+        ViewModel = (WheelButtonsViewModel)DataContext;
+
+        Loaded += (o, e) =>
+        {
+            // Presets reload on every Loaded, including each time the cached page is navigated
+            // back to.
+            ViewModel.LoadPresets();
+        };
+
+        // Writes only when a slider drag ends, not on every value change while dragging.
+        BrightnessSlider.AddHandler(Thumb.DragCompletedEvent, new RoutedEventHandler((o, e) =>
+        {
+            ViewModel.WriteLightings();
+        }));
+        ClutchBitePointSlider.AddHandler(Thumb.DragCompletedEvent, new RoutedEventHandler((o, e) =>
+        {
+            ViewModel.WriteClutchPaddles();
+        }));
+        CalibrateButton.Click += (o, e) =>
+        {
+            // Calibration starts before the dialog shows; the dialog's complete button finishes it
+            // and closes the dialog.
+            ViewModel.CalibratePaddles();
+            DialogHelper.Show(this, new PaddlesCalibrateDialog()
+            {
+                DataContext = ViewModel,
+                ComplateAction = () =>
+                {
+                    ViewModel.ComplateCalibrate();
+                    DialogHelper.Dismiss(this);
+                }
+            });
+        };
+
+    }
+
+
+
+}

@@ -1,0 +1,46 @@
+using SimRaceTool.SDK.Interface;
+using System;
+
+namespace SimRaceTool.SDK
+{
+    internal static class DeviceStateExt
+    {
+        /// <summary>
+        /// Each version is built as Version(major, minor) from a byte pair, high byte second; for
+        /// example data[4]=2 and data[3]=7 give AppVersion 2.7.
+        /// </summary>
+        internal static DeviceState Unpack(this  DeviceState state,byte[] data)
+        {
+            state.IsPedalsConnected = data[5] == 1;
+            state.IsShiftConnected = data[11] == 1;
+            state.IsHandbrakeConnected = data[17] == 1;
+            state.IsConsoleConnected = data[27] == 1;
+            // Byte 22 also counts as connected for any nonzero value.
+            state.IsWheelConnected = data[22] > 0;
+
+            state.AppVersion = new Version((int)data[4], (int)data[3]);
+            state.PedalsVersion = new Version((int)data[10], (int)data[9]);
+            state.ShiftVersion = new Version((int)data[16], (int)data[15]);
+            state.HandbrakeVersion = new Version((int)data[21], (int)data[20]);
+            state.WheelVersion = new Version((int)data[26], (int)data[25]);
+            state.ConsoleVersion = new Version((int)data[29], (int)data[28]);
+
+            state.PedalsProductId = BitConverter.ToUInt16(data,7);
+            state.ShiftProductId = BitConverter.ToUInt16(data, 13);         
+            state.HandbrakeProductId = BitConverter.ToUInt16(data, 18);
+            state.WheelProductId = BitConverter.ToUInt16(data, 23);
+            // Reads bytes 28-29, the same bytes used for the console version above.
+            state.ConsoleProductId = BitConverter.ToUInt16(data, 28);
+
+            // Temperature is one unsigned byte, so it ranges 0-255.
+            state.Temperature = data[32];
+            state.RpmLightCount = data[35];
+            state.ButtonLightCount = data[36];
+            state.ButtonLightScheme = data[37];
+ 
+            return state;
+
+        }
+    
+    }
+}
