@@ -111,7 +111,7 @@ namespace SimRaceTool.SDK
                     byte[] resp = new byte[63];
                     // Blocks for up to 5 seconds, so the loop notices a disconnect at most that
                     // late.
-                    Device.ReadTimeout(resp, 5000);
+                    Device?.ReadTimeout(resp, 5000);
                     return resp;
                 });
                 // Any report starting with 0x01 completes the current command, and its second byte

@@ -241,7 +241,7 @@ namespace SimRaceTool.SDK
                 byte[] buf = await Task.Run(() =>
                 {
                     byte[] b = new byte[64];
-                    Controller.ReadTimeout(b, 5000);
+                    Controller?.ReadTimeout(b, 5000);
                     return b;
                 });
 
@@ -263,7 +263,7 @@ namespace SimRaceTool.SDK
                 byte[] buf = await Task.Run(() =>
                 {
                     byte[] b = new byte[64];
-                    Device.ReadTimeout(b, 5000);
+                    Device?.ReadTimeout(b, 5000);
                     return b;
                 });
 
