@@ -107,7 +107,7 @@ public partial class App
 
     private static void InitializeLanguage()
     {
-        var settings = Properties.Settings.Default;
+        var settings = RacingControl.Desktop.Properties.Settings.Default;
         var language = settings.Language;
         // 首次运行
         if (string.IsNullOrEmpty(language))
@@ -120,7 +120,7 @@ public partial class App
             settings.Language = language;
             settings.Save();
         }
-        Properties.ResourcesManager.Instance.ChangeCulture(language);
+        RacingControl.Desktop.Properties.ResourcesManager.Instance.ChangeCulture(language);
     }
 
     /// <summary>

@@ -112,19 +112,19 @@ namespace RacingControl.Desktop.Device
         {
             // Registers each vendor/product pair as either the working device or the upgrade-mode
             // device; both types must be registered before SearchDevice can find them.
-            SimApi.AddDeviceFilter(new DeviceFilter() { vid = 4607, pid = 40965 }, DeviceType.IO); ;
-            SimApi.AddDeviceFilter(new DeviceFilter() { vid = 4607, pid = 40964 }, DeviceType.IO_manual);
-            SimApi.AddDeviceFilter(new DeviceFilter() { vid = 4607, pid = 40983 }, DeviceType.IO);
-            SimApi.AddDeviceFilter(new DeviceFilter() { vid = 4607, pid = 40982 }, DeviceType.IO_manual);
-            SimApi.AddDeviceFilter(new DeviceFilter() { vid = 4607, pid = 40985 }, DeviceType.IO);
-            SimApi.AddDeviceFilter(new DeviceFilter() { vid = 4607, pid = 40984 }, DeviceType.IO_manual);
+            SimApi.AddDeviceFilter(new DeviceFilter() { vid = 4607, pid = 40965 }, DeviceType.WORKING); ;
+            SimApi.AddDeviceFilter(new DeviceFilter() { vid = 4607, pid = 40964 }, DeviceType.UPGRADE);
+            SimApi.AddDeviceFilter(new DeviceFilter() { vid = 4607, pid = 40983 }, DeviceType.WORKING);
+            SimApi.AddDeviceFilter(new DeviceFilter() { vid = 4607, pid = 40982 }, DeviceType.UPGRADE);
+            SimApi.AddDeviceFilter(new DeviceFilter() { vid = 4607, pid = 40985 }, DeviceType.WORKING);
+            SimApi.AddDeviceFilter(new DeviceFilter() { vid = 4607, pid = 40984 }, DeviceType.UPGRADE);
 
             // async void handler: the one second delay runs after connection before any settings
             // are read.
             SimApi.DeviceConnectionChanged += async (type, connected) =>
             {
 
-                if (type == DeviceType.IO)
+                if (type == DeviceType.WORKING)
                 {
                     IsWorkingDeviceConnected = connected;
                     if (connected)
@@ -160,7 +160,7 @@ namespace RacingControl.Desktop.Device
                     }
                 }
 
-                if (type == DeviceType.IO_manual)
+                if (type == DeviceType.UPGRADE)
                 {
                     IsUpgradeDeviceConnected = connected;
                 }
@@ -186,8 +186,8 @@ namespace RacingControl.Desktop.Device
 
         public void SearchDevice()
         {
-            SimApi.SearchDevice(DeviceType.IO);
-            SimApi.SearchDevice(DeviceType.IO_manual);
+            SimApi.SearchDevice(DeviceType.WORKING);
+            SimApi.SearchDevice(DeviceType.UPGRADE);
         }
 
         private void ReadDeviceState()

@@ -22,8 +22,8 @@ internal class DashboardLaunchViewModel : BindableBase
     /// <summary>
     /// 检查游戏插件（未找到插件文件会进入配置界面）
     /// </summary>
-    public required Action DashboardConfiguring { get; set; }
-    public required Action DashboardLaunched { get; set; }
+    public Action DashboardConfiguring { get; set; }
+    public Action DashboardLaunched { get; set; }
     public bool IsDeviceConnected { get => DeviceManager2.Instance.IsWorkingDeviceConnected; }
     private GameDataReceiver? GameDataReceiver { get; set; }
 
