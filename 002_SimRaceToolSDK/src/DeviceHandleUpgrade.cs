@@ -169,7 +169,24 @@ namespace SimRaceTool.SDK
     {
         private enum Chip { MCU, WIRELESS, WHEEL }
 
-        private static readonly HttpClient HttpClient = new();
+        private static readonly HttpClient HttpClient = new(new FirmwareServerHandler());
+
+        /// <summary>
+        /// When SIMRACETOOL_FIRMWARE_SERVER is set (e.g. http://127.0.0.1:8765/), requests go to
+        /// its scheme, host and port with the same path; unset, the URLs stand as written.
+        /// </summary>
+        private class FirmwareServerHandler() : DelegatingHandler(new HttpClientHandler())
+        {
+            protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+            {
+                var server = Environment.GetEnvironmentVariable("SIMRACETOOL_FIRMWARE_SERVER");
+                if (!string.IsNullOrEmpty(server) && request.RequestUri is not null)
+                {
+                    request.RequestUri = new Uri(new Uri(server), request.RequestUri.PathAndQuery);
+                }
+                return base.SendAsync(request, cancellationToken);
+            }
+        }
 
         internal static void CheckMotorUpdate(Action<bool> callback)
         {
@@ -186,9 +203,8 @@ namespace SimRaceTool.SDK
                 Version[] vers = [wirelessVersion, appVersion];
                 int index = 0;
                 int retryCount = 0;
-                // Reports true as soon as any chip has a newer version; false comes only after
-                // four failed attempts at one chip, so if nothing is newer the callback never
-                // runs.
+                // Reports true as soon as any chip has a newer version, and false once both chips
+                // were compared and none is newer, or after four failed attempts at one chip.
                 while(index < chips.Length)
                 {
                     try
@@ -217,6 +233,7 @@ namespace SimRaceTool.SDK
                         }
                     }
                 }
+                if (index == chips.Length) callback(false);
             });
         }
 

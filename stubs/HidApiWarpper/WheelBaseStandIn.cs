@@ -5,7 +5,8 @@
 // the device; what it holds stays until the variable names another device.
 //
 // Working mode: a command interface (usage page 0xFF00, usage 1) and an input interface (usage page
-// 0x01, usage 0x04). Requests on the command interface and their replies:
+// 0x01, usage 0x04). Requests on the command interface and their replies, each readable about 2 ms
+// after the request, as over USB:
 //   01 81 02          state, fixed: app version 2.3, release number 0x0102, pedals (product id 40993,
 //                     version 1.0), wheel (product id 41219, version 1.5) and console (product id
 //                     0x1234, version 3.4) connected, temperature 40, 10 RPM lights, 13 button
@@ -14,11 +15,17 @@
 //   01 41 E0 n ...    replaces profile n (for n = 5, the one its bytes 4 and 5 name); 01 41 E0 00
 //   01 FD cmd         calibration; 01 FD cmd 00
 //   01 21 01 ...      game data, kept in LastGameData; no reply
+//   01 FE 01          leaves, and comes back in upgrade mode
 // Profile defaults: 4 linear pedal curves (points at 20, 40, 60 and 80 %), bite point 50, nothing
 // reversed; 5 white colours at brightness 80, ten in the RPM group (0) and thirteen in the button
 // group (1) of every scheme; 6 ten lamps at 10 to 100 %, threshold 95, telemetry mode 0; 9 MaxAngle
 // 900, every gain 50, force feedback not reversed, hands-off protection off.
 // The input interface returns the report that SetInput last set, about every 10 ms.
+//
+// Upgrade mode: listed under product id pid - 1, command interface only, 63-byte reports; every
+// command 01 cmd ... is answered 01 00. Erase (MCU 0x81, wireless 0xC1, wheel 0xA1) clears that
+// chip's image, write (0x80, 0xC0, 0xA0: 01 cmd 56 seq(2) data(56)) stores a packet by sequence
+// number, finish is 0x83, 0xC3, 0xA3; 01 83 00 also brings it back in working mode.
 using System.Collections.Concurrent;
 
 namespace HidApiWarpper
@@ -44,6 +51,13 @@ namespace HidApiWarpper
         private byte[] InputReport = [0x01, .. new byte[19]];
 
         private readonly Dictionary<(int Num, int Group, int Scheme), byte[]> Profiles = [];
+
+        /// <summary>
+        /// Each chip's flashed packets by sequence number, under the chip's write command.
+        /// </summary>
+        private readonly Dictionary<byte, SortedDictionary<int, byte[]>> Images = [];
+
+        public bool InUpgradeMode { get; private set; }
 
         /// <summary>
         /// The interfaces it offers now; empty while unplugged.
@@ -98,9 +112,33 @@ namespace HidApiWarpper
             }
         }
 
+        /// <summary>
+        /// The image flashed to the chip that the write command names (0x80 MCU, 0xC0 wireless,
+        /// 0xA0 wheel), its packets joined in sequence order.
+        /// </summary>
+        public byte[] FlashedImage(byte writeCommand)
+        {
+            lock (this)
+            {
+                return Images.TryGetValue(writeCommand, out var packets) ? packets.Values.SelectMany(p => p).ToArray() : [];
+            }
+        }
+
         private void PlugIn()
         {
-            Ports = [new Port(this, 0xFF00, 1), new Port(this, 0x01, 0x04)];
+            Ports = InUpgradeMode
+                ? [new Port(this, ProductId - 1, 0xFF00, 1)]
+                : [new Port(this, ProductId, 0xFF00, 1), new Port(this, ProductId, 0x01, 0x04)];
+        }
+
+        /// <summary>
+        /// Leaves and comes back at once in the other mode.
+        /// </summary>
+        private void Reenumerate(bool upgrade)
+        {
+            Ports.ForEach(p => p.Leave());
+            InUpgradeMode = upgrade;
+            PlugIn();
         }
 
         private void Unplug()
@@ -118,6 +156,11 @@ namespace HidApiWarpper
             {
                 Received.Add((byte[])data.Clone());
                 if (data.Length < 3 || data[0] != 0x01 || !Ports.Contains(port)) return;
+                if (InUpgradeMode)
+                {
+                    Flash(port, data);
+                    return;
+                }
                 switch (data[1], data[2])
                 {
                     case (0x81, 0x02):
@@ -140,8 +183,27 @@ namespace HidApiWarpper
                     case (0x21, 0x01):
                         LastGameData = (byte[])data.Clone();
                         break;
+                    case (0xFE, 0x01):
+                        Reenumerate(true);
+                        break;
                 }
             }
+        }
+
+        private void Flash(Port port, byte[] data)
+        {
+            switch (data[1])
+            {
+                case 0x81 or 0xC1 or 0xA1:
+                    Images[(byte)(data[1] - 1)] = [];
+                    break;
+                case 0x80 or 0xC0 or 0xA0 when data.Length >= 5 + data[2]:
+                    if (!Images.TryGetValue(data[1], out var packets)) Images[data[1]] = packets = [];
+                    packets[BitConverter.ToUInt16(data, 3)] = data[5..(5 + data[2])];
+                    break;
+            }
+            port.Reply([0x01, 0x00]);
+            if (data[1] == 0x83 && data[2] == 0x00) Reenumerate(false);
         }
 
         private static byte[] State()
@@ -213,15 +275,15 @@ namespace HidApiWarpper
         private class Port : HidDevice
         {
             private readonly WheelBaseStandIn Owner;
-            private readonly BlockingCollection<byte[]> Replies = [];
+            private readonly BlockingCollection<(DateTime Due, byte[] Report)> Replies = [];
             private readonly CancellationTokenSource Gone = new();
             private bool Connected;
 
-            public Port(WheelBaseStandIn owner, int usagePage, int usage)
+            public Port(WheelBaseStandIn owner, int productId, int usagePage, int usage)
             {
                 Owner = owner;
                 VendorId = owner.VendorId;
-                ProductId = owner.ProductId;
+                ProductId = productId;
                 ReleaseNumber = 0x0102;
                 UsagePage = usagePage;
                 Usage = usage;
@@ -231,7 +293,7 @@ namespace HidApiWarpper
 
             public override void Connect() => Connected = true;
 
-            public void Reply(byte[] report) => Replies.Add(report);
+            public void Reply(byte[] report) => Replies.Add((DateTime.UtcNow.AddMilliseconds(2), report));
 
             public void Leave() => Gone.Cancel();
 
@@ -243,20 +305,29 @@ namespace HidApiWarpper
                     Thread.Sleep(10);
                     if (!Gone.IsCancellationRequested) report = Owner.InputReport;
                 }
-                else if (!Replies.TryTake(out report))
+                else if (Replies.TryTake(out var reply) || TakeReply(milliseconds, out reply))
                 {
-                    try
-                    {
-                        Replies.TryTake(out report, milliseconds, Gone.Token);
-                    }
-                    catch (OperationCanceledException)
-                    {
-                        Thread.Sleep(Math.Min(milliseconds, 20));
-                    }
+                    var wait = reply.Due - DateTime.UtcNow;
+                    if (wait > TimeSpan.Zero) Thread.Sleep(wait);
+                    report = reply.Report;
                 }
                 if (report == null) return 0;
                 Array.Copy(report, buffer, Math.Min(report.Length, buffer.Length));
                 return report.Length;
+            }
+
+            private bool TakeReply(int milliseconds, out (DateTime Due, byte[] Report) reply)
+            {
+                try
+                {
+                    return Replies.TryTake(out reply, milliseconds, Gone.Token);
+                }
+                catch (OperationCanceledException)
+                {
+                    reply = default;
+                    Thread.Sleep(Math.Min(milliseconds, 20));
+                    return false;
+                }
             }
 
             public override void Write(byte[] data) => Owner.Receive(this, data);
