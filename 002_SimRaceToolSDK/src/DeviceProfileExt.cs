@@ -91,7 +91,7 @@ namespace SimRaceTool.SDK
        
 
         /// <summary>
-        /// The group argument is not written anywhere in the report.
+        /// Byte 4 carries the group (1 buttons, 0 RPM) that the write method passes.
         /// </summary>
         internal static byte[] Pack(this WheelLightings lightings, byte[] rawData ,byte group)
         {
@@ -102,7 +102,7 @@ namespace SimRaceTool.SDK
             }
 
             data[3] = 0x05;
-            data[4] = (byte)lightings.Type;
+            data[4] = group;
             data[5] = (byte)lightings.Scheme;
             data[6] = (byte)lightings.PacketNum;
             // Byte 7 is always set to 1 here.

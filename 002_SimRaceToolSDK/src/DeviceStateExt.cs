@@ -23,13 +23,12 @@ namespace SimRaceTool.SDK
             state.ShiftVersion = new Version((int)data[16], (int)data[15]);
             state.HandbrakeVersion = new Version((int)data[21], (int)data[20]);
             state.WheelVersion = new Version((int)data[26], (int)data[25]);
-            state.ConsoleVersion = new Version((int)data[29], (int)data[28]);
+            state.ConsoleVersion = new Version((int)data[31], (int)data[30]);
 
             state.PedalsProductId = BitConverter.ToUInt16(data,7);
             state.ShiftProductId = BitConverter.ToUInt16(data, 13);         
             state.HandbrakeProductId = BitConverter.ToUInt16(data, 18);
             state.WheelProductId = BitConverter.ToUInt16(data, 23);
-            // Reads bytes 28-29, the same bytes used for the console version above.
             state.ConsoleProductId = BitConverter.ToUInt16(data, 28);
 
             // Temperature is one unsigned byte, so it ranges 0-255.

@@ -41,6 +41,7 @@ public class SimApiTests
         Assert.True(state.IsWheelConnected);
         Assert.Equal((41219, new Version(1, 5)), (state.WheelProductId, state.WheelVersion));
         Assert.Equal((10, 13, 40), (state.RpmLightCount, state.ButtonLightCount, state.Temperature));
+        Assert.Equal((0x1234, new Version(3, 4)), (state.ConsoleProductId, state.ConsoleVersion));
     }
 
     [Fact]
@@ -93,6 +94,19 @@ public class SimApiTests
         await StandIn.Request<byte>(a => SimApi.WriteButtonLightings(lightings, a));
         var readBack = await StandIn.Request<WheelLightings>(a => SimApi.ReadButtonLightings(0, a));
         Assert.Equal((lightings.Colors[2], 30), (readBack.Colors[2], readBack.Brightness));
+    }
+
+    [Fact]
+    public async Task ButtonLightingsWrittenWithoutAReadReachTheButtonGroup()
+    {
+        var rpmGroup = StandIn.Device.Profile(5, 0);
+        var lightings = new WheelLightings { Brightness = 55, Colors = Enumerable.Repeat(Color.FromArgb(1, 2, 3), 13).ToList() };
+
+        await StandIn.Request<byte>(a => SimApi.WriteButtonLightings(lightings, a));
+
+        var buttonGroup = StandIn.Device.Profile(5, 1);
+        Assert.Equal((1, 13, 55, 1, 2, 3), (buttonGroup[4], buttonGroup[8], buttonGroup[9], buttonGroup[10], buttonGroup[11], buttonGroup[12]));
+        Assert.Equal(rpmGroup, StandIn.Device.Profile(5, 0));
     }
 
     [Fact]

@@ -31,11 +31,10 @@ namespace RacingControl.Desktop.Models
                         // Metres per second times 3.6 gives km/h: 20 m/s becomes 72.
                         Data.Speed = (short)(BitConverter.ToSingle(receivedResults, 244) * 3.6f);
 
-                        // The cast binds before the multiply, so seconds are truncated to whole
-                        // seconds first: 83.7 s becomes 83000, not 83700.
-                        Data.BestTime = (int)BitConverter.ToSingle(receivedResults, 284) * 1000;
-                        Data.LastTime = (int)BitConverter.ToSingle(receivedResults, 288) * 1000;
-                        Data.LapTime = (int)BitConverter.ToSingle(receivedResults, 292) * 1000;
+                        // Seconds are turned into milliseconds before the cast: 83.7 s becomes 83700.
+                        Data.BestTime = (int)(BitConverter.ToSingle(receivedResults, 284) * 1000);
+                        Data.LastTime = (int)(BitConverter.ToSingle(receivedResults, 288) * 1000);
+                        Data.LapTime = (int)(BitConverter.ToSingle(receivedResults, 292) * 1000);
                         // Lap is read as 16 bits and cut to a byte, so lap 256 would read as 0.
                         Data.Lap = (byte)BitConverter.ToUInt16(receivedResults, 300);
                         Data.Position = (byte)(receivedResults[302]);
