@@ -15,6 +15,8 @@ public static class Telemetry
 {
     static Telemetry()
     {
+        // The SDK's read loops each block a pool thread; with two cores, requests would queue behind them.
+        ThreadPool.SetMinThreads(16, 16);
         // The receivers write game settings under the documents folder; keep them out of the real one.
         Environment.SetEnvironmentVariable("HOME", Directory.CreateTempSubdirectory().FullName);
     }

@@ -12,6 +12,8 @@ public static class StandIn
 {
     static StandIn()
     {
+        // The SDK's read loops each block a pool thread; with two cores, requests would queue behind them.
+        ThreadPool.SetMinThreads(16, 16);
         SimApi.AddDeviceFilter(new DeviceFilter { vid = 4607, pid = 40965 }, DeviceType.WORKING);
         SimApi.AddDeviceFilter(new DeviceFilter { vid = 4607, pid = 40964 }, DeviceType.UPGRADE);
     }
