@@ -38,8 +38,8 @@ namespace RacingControl.Desktop.ViewModels
 
         /// <summary>
         /// Indexes 0 to 4 are null placeholders so that list positions line up with the button
-        /// view; loops over Buttons must skip nulls. Every Id is 0 here, so all buttons map to
-        /// lighting slot 0.
+        /// view; loops over Buttons must skip nulls. Each button's Id is its lighting slot, 0 to 12
+        /// in list order.
         /// </summary>
         public ButtonItem[] Buttons { get; set; } = [
             null,
@@ -49,18 +49,18 @@ namespace RacingControl.Desktop.ViewModels
             null,
 
             new ButtonItem() { Id = 0,  Text = "MODE" },
-            new ButtonItem() { Id = 0,  Text = "Y" },
-            new ButtonItem() { Id = 0,  Text = "X" },
-            new ButtonItem() { Id = 0,  Text = "B" },
-            new ButtonItem() { Id = 0,  Text = "A" },
-            new ButtonItem() { Id = 0,  Text = "RSB" },
-            new ButtonItem() { Id = 0,  Text = "LSB" },
-            new ButtonItem() { Id = 0,  Text = "RT" },
-            new ButtonItem() { Id = 0,  Text = "RB" },
-            new ButtonItem() { Id = 0,  Text = "LT" },
-            new ButtonItem() { Id = 0,  Text = "LB" },
-            new ButtonItem() { Id = 0,  Text = "SHARE" },
-            new ButtonItem() { Id = 0,  Text = "VIEW" },
+            new ButtonItem() { Id = 1,  Text = "Y" },
+            new ButtonItem() { Id = 2,  Text = "X" },
+            new ButtonItem() { Id = 3,  Text = "B" },
+            new ButtonItem() { Id = 4,  Text = "A" },
+            new ButtonItem() { Id = 5,  Text = "RSB" },
+            new ButtonItem() { Id = 6,  Text = "LSB" },
+            new ButtonItem() { Id = 7,  Text = "RT" },
+            new ButtonItem() { Id = 8,  Text = "RB" },
+            new ButtonItem() { Id = 9,  Text = "LT" },
+            new ButtonItem() { Id = 10, Text = "LB" },
+            new ButtonItem() { Id = 11, Text = "SHARE" },
+            new ButtonItem() { Id = 12, Text = "VIEW" },
         ];
 
         private int _Selected = -1;
@@ -205,7 +205,14 @@ namespace RacingControl.Desktop.ViewModels
                     LP = (int)DeviceManager2.Instance.InputData.LP & 0xFFFF;
                     RP = (int)DeviceManager2.Instance.InputData.RP & 0xFFFF;
                 }
+
+                if (e.PropertyName == nameof(DeviceManager2.ButtonLightings))
+                {
+                    UpdateData();
+                }
             };
+
+            UpdateData();
 
             LP = (int)DeviceManager2.Instance.InputData.LP & 0xFFFF;
             RP = (int)DeviceManager2.Instance.InputData.RP & 0xFFFF;
