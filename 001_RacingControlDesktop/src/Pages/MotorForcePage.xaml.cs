@@ -1,5 +1,7 @@
 using System.Windows.Controls;
 
+using RacingControl.Desktop.ViewModels;
+
 namespace RacingControl.Desktop.Pages;
 
 /// <summary>
@@ -8,10 +10,15 @@ namespace RacingControl.Desktop.Pages;
 public partial class MotorForcePage : Page
 {
     /// <summary>
-    /// Holds no logic beyond loading its markup.
+    /// The on/off boxes write when their list closes, so loading the device's values writes nothing.
     /// </summary>
     public MotorForcePage()
     {
         InitializeComponent();
+
+        ForceFeedbackReverseBox.DropDownClosed += (o, e) => Write();
+        HandFreeProtectBox.DropDownClosed += (o, e) => Write();
     }
+
+    private void Write() => ((MotorForceViewModel)DataContext).WriteCommand?.Execute(null);
 }

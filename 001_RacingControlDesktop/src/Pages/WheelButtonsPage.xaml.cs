@@ -2,6 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 
+using RacingControl.Desktop.Device;
 using RacingControl.Desktop.Events;
 using RacingControl.Desktop.ViewModels;
 
@@ -26,7 +27,13 @@ public partial class WheelButtonsPage : Page
             // Presets reload on every Loaded, including each time the cached page is navigated
             // back to.
             ViewModel.LoadPresets();
+            ClutchModeRadioButton.IsChecked = DeviceManager2.Instance.PedalsCurve.PaddlesClutchMode == 1;
+            NormalModeRadioButton.IsChecked = !ClutchModeRadioButton.IsChecked;
         };
+
+        // A click picks the paddles' mode: 1 makes them a clutch, 0 leaves them normal paddles.
+        ClutchModeRadioButton.Click += (o, e) => WritePaddlesMode(1);
+        NormalModeRadioButton.Click += (o, e) => WritePaddlesMode(0);
 
         // Writes only when a slider drag ends, not on every value change while dragging.
         BrightnessSlider.AddHandler(Thumb.DragCompletedEvent, new RoutedEventHandler((o, e) =>
@@ -55,6 +62,9 @@ public partial class WheelButtonsPage : Page
 
     }
 
-
-
+    private void WritePaddlesMode(int mode)
+    {
+        DeviceManager2.Instance.PedalsCurve.PaddlesClutchMode = mode;
+        ViewModel.WriteClutchPaddles();
+    }
 }
