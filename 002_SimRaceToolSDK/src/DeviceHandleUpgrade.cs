@@ -31,7 +31,7 @@ namespace SimRaceTool.SDK
 
         /// <summary>
         /// Queue and CurrentCommand are touched by the read loop, the write loop, the timer thread
-        /// and callers of Write without any lock.
+        /// and callers of Write, each under a lock on Queue.
         /// </summary>
         private readonly Queue<RequestCommand> Queue = new();
         private RequestCommand? CurrentCommand = null;
@@ -44,15 +44,17 @@ namespace SimRaceTool.SDK
             TimeoutTimer = new(5000);
             TimeoutTimer.Elapsed += (o, e) =>
             {
-                if (CurrentCommand is not null)
+                RequestCommand? command;
+                lock (Queue)
                 {
+                    command = CurrentCommand;
                     // A timeout drops every queued command as well, so a failed erase or packet
                     // stops the rest of the flash sequence instead of writing after it.
-                    Queue.Clear();
-                    // OnError always receives 1 here; the value is not read from the device.
-                    CurrentCommand.OnError?.Invoke(1);
+                    if (command is not null) Queue.Clear();
                     CurrentCommand = null;
                 }
+                // OnError always receives 1 here; the value is not read from the device.
+                command?.OnError?.Invoke(1);
             };
             TimeoutTimer.Enabled = true;
             TimeoutTimer.AutoReset = false;
@@ -89,7 +91,7 @@ namespace SimRaceTool.SDK
             {
                 // Clearing Device ends both loops, since each one checks it on every pass.
                 Device = null;
-                Queue.Clear();
+                lock (Queue) Queue.Clear();
                 SimApi.DeviceConnectionChanged?.Invoke(DeviceType.UPGRADE, false);
             }
         }
@@ -104,24 +106,32 @@ namespace SimRaceTool.SDK
         /// </summary>
         private async  void Read()
         {
-            while (Device is not null)
+            // The loop belongs to the device it started with, so it ends when that device leaves
+            // even if another one has come in the meantime.
+            var device = Device;
+            while (device is not null && Device == device)
             {
                 var resp = await Task.Run(() =>
                 {
                     byte[] resp = new byte[63];
                     // Blocks for up to 5 seconds, so the loop notices a disconnect at most that
                     // late.
-                    Device?.ReadTimeout(resp, 5000);
+                    device.ReadTimeout(resp, 5000);
                     return resp;
                 });
                 // Any report starting with 0x01 completes the current command, and its second byte
                 // goes to Callback; replies are not matched to a particular command.
-                if (resp[0] == 0x01 && CurrentCommand is not null)
+                RequestCommand? command = null;
+                lock (Queue)
                 {
-                    CurrentCommand.Callback?.Invoke(resp[1]);
-                    CurrentCommand = null;
-                    TimeoutTimer.Stop();
+                    if (resp[0] == 0x01 && CurrentCommand is not null)
+                    {
+                        command = CurrentCommand;
+                        CurrentCommand = null;
+                        TimeoutTimer.Stop();
+                    }
                 }
+                command?.Callback?.Invoke(resp[1]);
             }
         }
 
@@ -132,17 +142,29 @@ namespace SimRaceTool.SDK
         private async void Write()
         {
             // Anything queued before the connection is dropped.
-            Queue.Clear();
-            CurrentCommand = null;
-            while (Device is not null)
+            var device = Device;
+            lock (Queue)
             {
-                if(CurrentCommand is null && Queue.Count > 0)
+                Queue.Clear();
+                CurrentCommand = null;
+            }
+            while (device is not null && Device == device)
+            {
+                RequestCommand? command = null;
+                lock (Queue)
                 {
-                    CurrentCommand = Queue.Dequeue();
+                    if (CurrentCommand is null && Queue.Count > 0)
+                    {
+                        command = CurrentCommand = Queue.Dequeue();
+                        // Started before the write, so a reply that comes at once stops it.
+                        TimeoutTimer.Start();
+                    }
+                }
+                if (command is not null)
+                {
                     // A failed write is swallowed; the timeout then reports the command as failed.
-                    try { Device.Write(CurrentCommand.Data); } catch { }
-                    TimeoutTimer.Start();
-                    await Task.Delay(CurrentCommand.WaitTime);
+                    try { device.Write(command.Data); } catch { }
+                    await Task.Delay(command.WaitTime);
                 }
                 else
                 {
@@ -157,7 +179,7 @@ namespace SimRaceTool.SDK
         /// </summary>
         public void Write(RequestCommand command)
         {
-            Queue.Enqueue(command);
+            lock (Queue) Queue.Enqueue(command);
         }
     }
 
@@ -210,7 +232,7 @@ namespace SimRaceTool.SDK
                     try
                     {
                         string url = chips[index].GetVersionUrl();
-                        var resp = await HttpClient.GetAsync(url, HttpCompletionOption.ResponseHeadersRead);
+                        using var resp = await HttpClient.GetAsync(url, HttpCompletionOption.ResponseHeadersRead);
                         resp.EnsureSuccessStatusCode();
                         // The body must be a version string such as "1.2.3"; anything else throws
                         // and counts as a retry.
@@ -248,7 +270,7 @@ namespace SimRaceTool.SDK
                 try
                 {
                     var cur = WorkingDevice.Instance.DeviceState.WheelVersion!;
-                    var resp = await HttpClient.GetAsync(Chip.WHEEL.GetVersionUrl(), HttpCompletionOption.ResponseHeadersRead);
+                    using var resp = await HttpClient.GetAsync(Chip.WHEEL.GetVersionUrl(), HttpCompletionOption.ResponseHeadersRead);
                     resp.EnsureSuccessStatusCode();
                     var now = new Version(await resp.Content.ReadAsStringAsync());
                     callback(now > cur);
@@ -279,7 +301,7 @@ namespace SimRaceTool.SDK
                     for (int i = 0; i < chips.Length; i++)
                     {
                         Chip chip = chips[i];
-                        var resp = await HttpClient.GetAsync(chip.GetUrl(), HttpCompletionOption.ResponseHeadersRead);
+                        using var resp = await HttpClient.GetAsync(chip.GetUrl(), HttpCompletionOption.ResponseHeadersRead);
                         resp.EnsureSuccessStatusCode();
                         // Packet count is the length divided by 56, rounded up, e.g. 1000 bytes
                         // give 18 packets; with no Content-Length pkgCount stays 0.
@@ -302,7 +324,11 @@ namespace SimRaceTool.SDK
                         Chip chip = chips[m];
                         // Each chip is erased, with a 5 second wait, before its packets are
                         // queued.
-                        UpgradeDevcie.Instance.Write(new RequestCommand([0x01, chip.GetEraseCmd(), 0x00]) { WaitTime = 5000 });
+                        UpgradeDevcie.Instance.Write(new RequestCommand([0x01, chip.GetEraseCmd(), 0x00])
+                        {
+                            WaitTime = 5000,
+                            OnError = _ => status?.Invoke(2)
+                        });
                         var data = results[m];
                         int seq = 0;
                         for (int i = 0; i < data.Length; i += 56)
@@ -328,7 +354,8 @@ namespace SimRaceTool.SDK
                                     // Progress covers the packets of both chips, so it reaches 100
                                     // only after the last packet of the last chip.
                                     progress?.Invoke(progressIndex * 100.0 / pkgCount);
-                                }
+                                },
+                                OnError = _ => status?.Invoke(2)
                             });
                             seq++;
                         }
@@ -337,13 +364,14 @@ namespace SimRaceTool.SDK
                     // command is sent for the wireless chip.
                     UpgradeDevcie.Instance.Write(new RequestCommand([0x01, Chip.MCU.GetFinishCmd(), 0x00])
                     {
-                        Callback = _ => status?.Invoke(0)
+                        Callback = _ => status?.Invoke(0),
+                        OnError = _ => status?.Invoke(2)
                     });
                 }
                 catch (Exception)
                 {
-                    // Status 1 means the download or the queueing failed; device errors are not
-                    // routed here because no OnError is set.
+                    // Status 1 means the download or the queueing failed; a device error or
+                    // timeout reports status 2 through OnError.
                     status?.Invoke(1);
                 }
             });
@@ -361,7 +389,7 @@ namespace SimRaceTool.SDK
                 int pkgLen = 56;
                 try
                 {
-                    var resp = await HttpClient.GetAsync(Chip.WHEEL.GetUrl(), HttpCompletionOption.ResponseHeadersRead);
+                    using var resp = await HttpClient.GetAsync(Chip.WHEEL.GetUrl(), HttpCompletionOption.ResponseHeadersRead);
                     resp.EnsureSuccessStatusCode();
                     var len = resp.Content.Headers.ContentLength / pkgLen;
                     if ((resp.Content.Headers.ContentLength % pkgLen) > 0) len += 1;
@@ -404,10 +432,14 @@ namespace SimRaceTool.SDK
                     }
                     // The wheel finish command goes first, then the MCU finish command, whose
                     // reply reports success.
-                    UpgradeDevcie.Instance.Write(new RequestCommand([0x01, Chip.WHEEL.GetFinishCmd(), 0x00]));
+                    UpgradeDevcie.Instance.Write(new RequestCommand([0x01, Chip.WHEEL.GetFinishCmd(), 0x00])
+                    {
+                        OnError = _ => status?.Invoke(2)
+                    });
                     UpgradeDevcie.Instance.Write(new RequestCommand([0x01, Chip.MCU.GetFinishCmd(), 0x00])
                     {
-                        Callback = _ => status?.Invoke(0)
+                        Callback = _ => status?.Invoke(0),
+                        OnError = _ => status?.Invoke(2)
                     });
                 }
                 catch (Exception)

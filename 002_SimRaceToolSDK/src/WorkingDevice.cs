@@ -1,6 +1,7 @@
 using HidApiWarpper;
 using SimRaceTool.SDK.Commands;
 using SimRaceTool.SDK.Interface;
+using System.Collections.Concurrent;
 
 namespace SimRaceTool.SDK
 {
@@ -23,9 +24,9 @@ namespace SimRaceTool.SDK
 
         /// <summary>
         /// Commands wait here until SendCommand writes them; only one is in flight, tracked by
-        /// CurrentCommand.
+        /// CurrentCommand. Callers on any thread enqueue while the send loop dequeues.
         /// </summary>
-        private readonly Queue<RequestCommand> Queue = new();
+        private readonly ConcurrentQueue<RequestCommand> Queue = new();
         private RequestCommand? CurrentCommand;
 
         /// <summary>
@@ -236,12 +237,15 @@ namespace SimRaceTool.SDK
         /// </summary>
         private async void ReceiveInput()
         {
-            while (Controller != null)
+            // Each loop ends with the interface it started with, even when a new one is already
+            // connected.
+            var controller = Controller;
+            while (controller != null && Controller == controller)
             {
                 byte[] buf = await Task.Run(() =>
                 {
                     byte[] b = new byte[64];
-                    Controller?.ReadTimeout(b, 5000);
+                    controller.ReadTimeout(b, 5000);
                     return b;
                 });
 
@@ -258,12 +262,13 @@ namespace SimRaceTool.SDK
         /// </summary>
         private async void ReceiveData()
         {
-            while (Device != null)
+            var device = Device;
+            while (device != null && Device == device)
             {
                 byte[] buf = await Task.Run(() =>
                 {
                     byte[] b = new byte[64];
-                    Device?.ReadTimeout(b, 5000);
+                    device.ReadTimeout(b, 5000);
                     return b;
                 });
 
@@ -352,26 +357,28 @@ namespace SimRaceTool.SDK
         /// </summary>
         private async void SendCommand()
         {
+            var device = Device;
             Queue.Clear();
             CurrentCommand = null;
 
-            while (Device != null)
+            while (device != null && Device == device)
             {
                 // Sends pause while the current command still waits for its reply.
                 if (CurrentCommand != null && CurrentCommand.IsWaiting)
                 {
                     await Task.Delay(1);
                 }
-                else if (Queue.Count > 0)
+                else if (Queue.TryDequeue(out var command))
                 {
-                    CurrentCommand = Queue.Dequeue();
+                    CurrentCommand = command;
                     try
                     {
-                        Device.Write(CurrentCommand.Data);
+                        device.Write(command.Data);
                     }
-                    catch { }
+                    // A failed write gets no reply, so the command stops waiting for one.
+                    catch { command.IsWaiting = false; }
                     // WaitTime (1 ms by default) gives a minimum gap between writes.
-                    await Task.Delay(CurrentCommand.WaitTime);
+                    await Task.Delay(command.WaitTime);
                 }
                 else
                 {

@@ -121,6 +121,22 @@ public sealed class FirmwareUpdateTests : IDisposable
     }
 
     [Fact]
+    public async Task UnansweredEraseFailsTheMotorUpdate()
+    {
+        Server.Files["DM1T_582_APP.bin"] = [1, 2, 3];
+        Server.Files["DM1T_4NM_455_APP.bin"] = [4, 5, 6];
+        await EnterUpgradeMode();
+        // The stand-in leaves while the upgrade device still holds its interface, so nothing answers.
+        Environment.SetEnvironmentVariable("HIDAPI_STANDIN", null);
+        SimApi.SearchDevice(DeviceType.WORKING);
+
+        Assert.Equal(2, (await Update((p, s) => SimApi.StartUpdateMotor(p, s))).Status);
+        SimApi.SearchDevice(DeviceType.UPGRADE);
+        Environment.SetEnvironmentVariable("HIDAPI_STANDIN", "4607:40965");
+        Search();
+    }
+
+    [Fact]
     public async Task MissingImageFailsBeforeErasing()
     {
         await EnterUpgradeMode();
