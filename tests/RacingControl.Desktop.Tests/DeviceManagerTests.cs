@@ -66,9 +66,10 @@ public class DeviceManagerTests
         await Telemetry.WaitFor(() => dashboard.IsRunning ? "" : null);
         var before = Telemetry.StandIn.LastGameData;
 
-        Telemetry.Send(Telemetry.Packet(324, (8, 8000f), (16, 6500f), (256, 50f), (312, (byte)2), (314, (byte)3), (319, (byte)4)));
+        Telemetry.Send(Telemetry.Packet(324, (8, 8000f), (16, 6500f), (256, 50f), (300, 84.25f), (304, 12.5f), (312, (byte)2), (314, (byte)3), (319, (byte)4)));
         var report = await Telemetry.WaitFor(() => Telemetry.StandIn.LastGameData is var data && data != before ? data : null);
         Assert.Equal([0x01, 0x21, 0x01, 0x40, 0x1F, 0x64, 0x19, 180, 0, 4, 3, 2], report[..12]);
+        Assert.Equal((12500, 84250), (BitConverter.ToInt32(report, 16), BitConverter.ToInt32(report, 20)));
 
         dashboard.ToggleReceiver();
         Assert.False(dashboard.IsRunning);

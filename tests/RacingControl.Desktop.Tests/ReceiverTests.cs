@@ -7,7 +7,8 @@ public class ReceiverTests
     [Fact]
     public async Task ForzaMotorGivesTimesInMilliseconds()
     {
-        var data = await Telemetry.Receive(new ForzaMotorDataReceiver(), Telemetry.Packet(311,
+        // The shorter sled format comes first and is passed over.
+        var data = await Telemetry.Receive(new ForzaMotorDataReceiver(), new byte[232], Telemetry.Packet(311,
             (8, 9000f), (16, 7200f), (244, 25f), (284, 83.75f), (288, 84.25f), (292, 12.5f),
             (300, (ushort)3), (302, (byte)5), (307, (byte)4)));
 
@@ -19,9 +20,9 @@ public class ReceiverTests
     public async Task Dr2ReadsItsFloats()
     {
         var data = await Telemetry.Receive(new DR2DataReceiver(), Telemetry.Packet(264,
-            (4, 61.5f), (28, 25f), (132, 3f), (144, 2f), (148, 5400f), (152, 7f), (248, 59.5f), (252, 7800f)));
+            (4, 61.5f), (28, 25f), (132, 3f), (144, 2f), (148, 5400f), (152, 1f), (156, 7f), (248, 59.5f), (252, 7800f)));
 
-        Assert.Equal([61, 90, 3, 2, 5400, 7, 59, 7800],
+        Assert.Equal([61500, 90, 3, 2, 5400, 7, 59500, 7800],
             new int[] { data.LapTime, data.Speed, data.Gear, data.Lap, data.EngineRPM, data.Position, data.LastTime, data.MaxRPM });
     }
 
@@ -31,7 +32,7 @@ public class ReceiverTests
         var data = await Telemetry.Receive(new WrcDataReceiver(), Telemetry.Packet(264,
             (4, 61.5f), (28, 25f), (132, 3f), (148, 5400f), (252, 7800f)));
 
-        Assert.Equal([61, 90, 3, 5400, 7800], new int[] { data.LapTime, data.Speed, data.Gear, data.EngineRPM, data.MaxRPM });
+        Assert.Equal([61500, 90, 3, 5400, 7800], new int[] { data.LapTime, data.Speed, data.Gear, data.EngineRPM, data.MaxRPM });
     }
 
     [Fact]
@@ -44,6 +45,10 @@ public class ReceiverTests
 
         Assert.Equal([11000, 250, 6, 13000, 1, 4, 12345, 91500],
             new int[] { data.EngineRPM, data.Speed, data.Gear, data.MaxRPM, data.Lap, data.Position, data.LapTime, data.BestTime });
+
+        // Lap 1 ended with no best time yet (its last lap time was 0): lap 2 takes the first finished lap.
+        var lap2 = await Telemetry.Receive(new F1DataReceiver(), F1Packet(2, 50, (0, 91500u), (31, (byte)2)));
+        Assert.Equal(91500, lap2.BestTime);
     }
 
     /// <summary>

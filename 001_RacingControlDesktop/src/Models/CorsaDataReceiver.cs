@@ -10,9 +10,9 @@ namespace RacingControl.Desktop.Models;
 /// </summary>
 internal class CorsaDataReceiver : GameDataReceiver
 {
-    MemoryMappedFile StaticInfoMMF;
-    MemoryMappedFile GraphicsMMF;
-    MemoryMappedFile PhysicsMMF;
+    MemoryMappedFile? StaticInfoMMF;
+    MemoryMappedFile? GraphicsMMF;
+    MemoryMappedFile? PhysicsMMF;
 
     /// <summary>
     /// Runs until Stop clears running; async void, so exceptions escaping the loop are not observed
@@ -113,7 +113,7 @@ internal class CorsaDataReceiver : GameDataReceiver
     }
 
     /// <summary>
-    /// Disposes the maps without nulling them, so a restart reuses disposed handles.
+    /// Disposes the maps and clears them, so a restart opens them again.
     /// </summary>
     public override void Stop()
     {
@@ -122,5 +122,6 @@ internal class CorsaDataReceiver : GameDataReceiver
         StaticInfoMMF?.Dispose();
         GraphicsMMF?.Dispose();
         PhysicsMMF?.Dispose();
+        StaticInfoMMF = GraphicsMMF = PhysicsMMF = null;
     }
 }

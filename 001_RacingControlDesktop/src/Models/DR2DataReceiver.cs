@@ -37,20 +37,22 @@ internal class DR2DataReceiver : GameDataReceiver
                 var result = await UDP.ReceiveAsync(cts.Token);
                 var packet = result.Buffer;
                 // Every reading below uses a float at a fixed byte offset, the last at 252, so a
-                // packet shorter than 256 bytes throws out of this loop.
-                if (packet.Length == 0) continue;
-                Data.LapTime = (int)BitConverter.ToSingle(packet, 4);
+                // packet shorter than 256 bytes is passed over.
+                if (packet.Length < 256) continue;
+                // Times come in seconds and go to the device in milliseconds.
+                Data.LapTime = (int)(BitConverter.ToSingle(packet, 4) * 1000);
                 // Speed arrives in metres per second; 3.6 converts it to km/h, e.g. 25 m/s gives
                 // 90.
                 Data.Speed = (short)(BitConverter.ToSingle(packet, 28) * 3.6f);
                 Data.Gear = (byte)BitConverter.ToSingle(packet, 132);
                 Data.Lap = (byte)(BitConverter.ToSingle(packet, 144));
                 Data.EngineRPM = (short)(BitConverter.ToSingle(packet, 148));
-                Data.Position = (byte)(BitConverter.ToSingle(packet, 152));
-                Data.LastTime = (int)(BitConverter.ToSingle(packet, 248));
+                Data.Position = (byte)(BitConverter.ToSingle(packet, 156));
+                Data.LastTime = (int)(BitConverter.ToSingle(packet, 248) * 1000);
                 Data.MaxRPM = (short)(BitConverter.ToSingle(packet, 252));
                 DataReceived?.Invoke(Data);
             }
+            catch (SocketException) { }
             catch (OperationCanceledException)
             {
                 break;

@@ -23,20 +23,27 @@ internal class Ets2DataReceiver : GameDataReceiver
         key ??= FindKey(name, hive: RegistryHive.CurrentUser, view: RegistryView.Registry32);
         key ??= FindKey(name, @"SOFTWARE\Wow6432Node\Microsoft\Windows\CurrentVersion\Uninstall");
         key ??= FindKey(name, @"SOFTWARE\Wow6432Node\Microsoft\Windows\CurrentVersion\Uninstall", RegistryHive.LocalMachine, RegistryView.Registry32);
-        if (key != null)
+        // A folder that can't be written or a missing bundled plugin is swallowed, and polling
+        // still starts.
+        try
         {
-            if (key.GetValue("InstallLocation") is string directory)
+            if (key != null)
             {
-                var pluginName = "ets2-telemetry.dll";
-                var destination = Path.Combine(directory, "bin\\win_x64\\plugins\\");
-                Directory.CreateDirectory(destination);
-                // An existing plugin is never overwritten, so a newer bundled copy is not
-                // installed over it.
-                if (!File.Exists(Path.Combine(destination, pluginName)))
-                    File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, pluginName),
-                        Path.Combine(destination, pluginName));
+                if (key.GetValue("InstallLocation") is string directory)
+                {
+                    var pluginName = "ets2-telemetry.dll";
+                    var destination = Path.Combine(directory, "bin\\win_x64\\plugins\\");
+                    Directory.CreateDirectory(destination);
+                    // An existing plugin is never overwritten, so a newer bundled copy is not
+                    // installed over it.
+                    if (!File.Exists(Path.Combine(destination, pluginName)))
+                        File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, pluginName),
+                            Path.Combine(destination, pluginName));
+                }
             }
         }
+        catch (Exception) { }
+        key?.Dispose();
         running = true;
         while (running)
         {
@@ -84,14 +91,16 @@ internal class Ets2DataReceiver : GameDataReceiver
         RegistryView view = RegistryView.Registry64
     )
     {
-        var baseKey = RegistryKey.OpenBaseKey(hive, view);
-        return baseKey.OpenSubKey(path)?.OpenSubKey(name);
+        using var baseKey = RegistryKey.OpenBaseKey(hive, view);
+        using var parent = baseKey.OpenSubKey(path);
+        return parent?.OpenSubKey(name);
     }
 
     public override void Stop()
     {
         running = false;
         MMF?.Dispose();
+        MMF = null;
         accessor?.Dispose();
     }
 }

@@ -63,11 +63,13 @@ namespace RacingControl.Desktop.Models
                                 Data.LapTime = (int)LapData.CurrentLapTimeInMS;
                                 // Lap 0 means no lap has started, so the best time resets to 0. On
                                 // lap 1 the only figure is the last lap time. After that the
-                                // smaller time is kept, e.g. min(92000, 91500) = 91500 ms.
+                                // smaller time is kept, e.g. min(92000, 91500) = 91500 ms; a best
+                                // time still 0 (lap 1 had no finished lap) takes the last lap time.
                                 Data.BestTime = Data.Lap switch
                                 {
                                     0 => 0,
                                     1 => (int)LapData.LastLapTimeInMS,
+                                    _ when Data.BestTime == 0 => (int)LapData.LastLapTimeInMS,
                                     _ => Math.Min(Data.BestTime, (int)LapData.LastLapTimeInMS),
                                 };
 
@@ -79,6 +81,7 @@ namespace RacingControl.Desktop.Models
                         }
                     }
                 }
+                catch (SocketException) { }
                 catch (OperationCanceledException)
                 {
                     // Stop cancels the token, which ends the wait in ReceiveAsync and leaves the

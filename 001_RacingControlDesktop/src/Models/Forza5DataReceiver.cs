@@ -26,11 +26,12 @@ namespace RacingControl.Desktop.Models
                     var result = await UDP.ReceiveAsync(cts.Token);
                     var receivedResults = result.Buffer;
 
-                    // Offsets below assume a packet of at least 320 bytes; a shorter non-empty
-                    // datagram makes the reads throw out of the loop.
-                    if (receivedResults.Length != 0)
+                    // Offsets below assume a packet of at least 320 bytes; a shorter datagram is
+                    // passed over.
+                    if (receivedResults.Length >= 320)
                     {
-                        Data.LapTime = (int)BitConverter.ToSingle(receivedResults, 304);
+                        // Seconds, turned into milliseconds as the device takes them.
+                        Data.LapTime = (int)(BitConverter.ToSingle(receivedResults, 304) * 1000);
                         // Source value is multiplied by 3.6 to convert metres per second to km/h,
                         // e.g. 50 m/s becomes 180.
                         Data.Speed = (short)(BitConverter.ToSingle(receivedResults, 256) * 3.6f);
@@ -38,7 +39,7 @@ namespace RacingControl.Desktop.Models
                         Data.Lap = receivedResults[312];
                         Data.EngineRPM = (short)BitConverter.ToSingle(receivedResults, 16);
                         Data.Position = receivedResults[314];
-                        Data.LastTime = (int)BitConverter.ToSingle(receivedResults, 300);
+                        Data.LastTime = (int)(BitConverter.ToSingle(receivedResults, 300) * 1000);
                         Data.MaxRPM = (short)BitConverter.ToSingle(receivedResults, 8);
 
                         // The same Data instance is passed every time, so handlers that keep it
@@ -47,6 +48,7 @@ namespace RacingControl.Desktop.Models
 
                     }
                 }
+                catch (SocketException) { }
                 catch (OperationCanceledException)
                 {
                     break;

@@ -22,9 +22,9 @@ namespace RacingControl.Desktop.Models
                     var result = await UDP.ReceiveAsync(cts.Token);
                     var receivedResults = result.Buffer;
 
-                    // Reads reach byte 307, so a non-empty packet shorter than 308 bytes throws
-                    // out of the loop.
-                    if (receivedResults.Length != 0)
+                    // Reads reach byte 307, so a packet shorter than 308 bytes, such as the sled
+                    // format, is passed over.
+                    if (receivedResults.Length >= 308)
                     {
                         Data.MaxRPM = (short)BitConverter.ToSingle(receivedResults, 8);
                         Data.EngineRPM = (short)BitConverter.ToSingle(receivedResults, 16);
@@ -44,6 +44,8 @@ namespace RacingControl.Desktop.Models
 
                     }
                 }
+                // A socket error ends this receive only; the next one is awaited.
+                catch (SocketException) { }
                 catch (OperationCanceledException)
                 {
                     break;

@@ -73,11 +73,11 @@ namespace RacingControl.Desktop.Models
                     var result = await UDP.ReceiveAsync(cts.Token);
                     var receivedResults = result.Buffer;
 
-                    // Reads reach byte 255, so non-empty packets shorter than 256 bytes throw out
-                    // of the loop.
-                    if (receivedResults.Length != 0)
+                    // Reads reach byte 255, so packets shorter than 256 bytes are passed over.
+                    if (receivedResults.Length >= 256)
                     {
-                        Data.LapTime = (int)BitConverter.ToSingle(receivedResults, 4);
+                        // Seconds, turned into milliseconds as the device takes them.
+                        Data.LapTime = (int)(BitConverter.ToSingle(receivedResults, 4) * 1000);
                         // Metres per second times 3.6 gives km/h.
                         Data.Speed = (short)(BitConverter.ToSingle(receivedResults, 28) * 3.6f);
                         // Gear arrives as a float and is truncated to a byte.
@@ -88,6 +88,7 @@ namespace RacingControl.Desktop.Models
                         DataReceived?.Invoke(Data);
                     }
                 }
+                catch (SocketException) { }
                 catch (OperationCanceledException)
                 {
                     break;
