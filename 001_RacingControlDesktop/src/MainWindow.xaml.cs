@@ -156,8 +156,8 @@ public partial class MainWindow
         Width = width;
         Height = height;
         // 窗口居中显示
-        Left = (workWidth - width) / 2;
-        Top = (workHeight - height) / 2;
+        Left = workArea.Left + (workWidth - width) / 2;
+        Top = workArea.Top + (workHeight - height) / 2;
         // 修改内容区的剪切区域
         if (FindName("Content") is Grid content)
         {

@@ -136,8 +136,10 @@ namespace RacingControl.Desktop.Device
                             ReleaseNumber = properties.ReleaseNumber;
                         }
 
-                        // Waits one second after connection before reading settings.
+                        // Waits one second after connection before reading settings, unless the
+                        // device has left again by then.
                         await Task.Delay(1000);
+                        if (!IsWorkingDeviceConnected) return;
 
                         // The state is read first because ReadButtonLightings requests the scheme
                         // held in DeviceState.

@@ -87,9 +87,11 @@ namespace RacingControl.Desktop.UserControls
         protected override Size MeasureOverride(Size availableSize)
         {
             VisibleCount = (from UIElement x in InternalChildren where x.IsVisible select x).Count();
-            // With nothing visible the panel asks for the whole available size, which is infinite
-            // inside an unbounded parent.
-            if (VisibleCount == 0) return availableSize;
+            // With nothing visible the panel asks for the whole available size; an unbounded
+            // (infinite) side is asked as 0.
+            if (VisibleCount == 0)
+                return new Size(double.IsInfinity(availableSize.Width) ? 0 : availableSize.Width,
+                    double.IsInfinity(availableSize.Height) ? 0 : availableSize.Height);
 
             // Children get the full available size, so each reports its natural size instead of a
             // share of the space.

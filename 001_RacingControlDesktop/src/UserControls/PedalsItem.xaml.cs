@@ -34,6 +34,11 @@ namespace RacingControl.Desktop.UserControls
         private readonly PathSegmentCollection StrokeSegments;
         private readonly PathSegmentCollection FillSegments;
 
+        /// <summary>
+        /// The model's handler added on Loaded and removed on Unloaded.
+        /// </summary>
+        private System.ComponentModel.PropertyChangedEventHandler? InputChanged;
+
         public PedalsItem()
         {
             InitializeComponent();
@@ -87,9 +92,9 @@ namespace RacingControl.Desktop.UserControls
 
                 if (vm is PedalsItemModel model)
                 {
-                    // This handler is added again on each Loaded, so reloading the control adds
-                    // more handlers.
-                    model.PropertyChanged += (o, ev) =>
+                    // Added on each Loaded and removed on Unloaded, so one handler is attached
+                    // while the control is loaded.
+                    model.PropertyChanged += InputChanged = (o, ev) =>
                     {
                         if (ev.PropertyName == nameof(PedalsItemModel.InputValue))
                         {
@@ -139,6 +144,11 @@ namespace RacingControl.Desktop.UserControls
                         cliprect2.Rect = new Rect(0, 0, CureveRectPanel.ActualWidth * model.InputValue / 100, CureveRectPanel.ActualHeight);
                     }
                 }
+            };
+
+            Unloaded += (o, e) =>
+            {
+                if (DataContext is PedalsItemModel model) model.PropertyChanged -= InputChanged;
             };
         }
 

@@ -77,8 +77,8 @@ namespace RacingControl.Desktop.ViewModels
                 if (CurrentItem != null)
                 {
                     HSV = new(ColorUtils.RGBToHSV(CurrentItem.Color));
-                    RaisePropertyChanged(nameof(CurrentItem));
                 }
+                RaisePropertyChanged(nameof(CurrentItem));
             });
         }
 
