@@ -15,15 +15,15 @@ namespace SimRaceTool.SDK
     /// Singleton that drives a device in firmware-update mode: commands are queued and sent one at
     /// a time, each waiting for a reply whose first byte is 0x01 or for the 5 second timeout.
     /// </summary>
-    internal class UpgradeDevcie
+    internal class UpgradeDevice
     {
         /// <summary>
         /// The instance is built eagerly and passed to Lazy, so the constructor runs when this
         /// type's statics initialise, not on first access.
         /// </summary>
-        private static readonly Lazy<UpgradeDevcie> lazy = new(new UpgradeDevcie());
+        private static readonly Lazy<UpgradeDevice> lazy = new(new UpgradeDevice());
 
-        public static UpgradeDevcie Instance => lazy.Value;
+        public static UpgradeDevice Instance => lazy.Value;
 
         public HidDevice? Device = null;
 
@@ -37,7 +37,7 @@ namespace SimRaceTool.SDK
         private RequestCommand? CurrentCommand = null;
         private readonly System.Timers.Timer TimeoutTimer;
 
-        private UpgradeDevcie()
+        private UpgradeDevice()
         {
             // Five seconds without a reply fails the current command; AutoReset is false, so each
             // Start arms one shot only.
@@ -185,7 +185,7 @@ namespace SimRaceTool.SDK
 
     /// <summary>
     /// Checks firmware versions online and flashes the wireless, MCU and wheel images through the
-    /// UpgradeDevcie queue.
+    /// UpgradeDevice queue.
     /// </summary>
     internal static class DeviceUpgrader
     {
@@ -295,7 +295,7 @@ namespace SimRaceTool.SDK
                 Chip[] chips = [Chip.WIRELESS, Chip.MCU];
                 byte[][] results = new byte[chips.Length][];
                 int pkgCount = 0;
-                int pkgLen = 56;
+                const int pkgLen = 56;
                 try
                 {
                     for (int i = 0; i < chips.Length; i++)
@@ -324,29 +324,29 @@ namespace SimRaceTool.SDK
                         Chip chip = chips[m];
                         // Each chip is erased, with a 5 second wait, before its packets are
                         // queued.
-                        UpgradeDevcie.Instance.Write(new RequestCommand([0x01, chip.GetEraseCmd(), 0x00])
+                        UpgradeDevice.Instance.Write(new RequestCommand([0x01, chip.GetEraseCmd(), 0x00])
                         {
                             WaitTime = 5000,
                             OnError = _ => status?.Invoke(2)
                         });
                         var data = results[m];
                         int seq = 0;
-                        for (int i = 0; i < data.Length; i += 56)
+                        for (int i = 0; i < data.Length; i += pkgLen)
                         {
                             // A packet holds a 0x01 report byte, the write command, the length 56,
                             // a 16-bit sequence number at 3..4 and 56 data bytes at 5..60.
                             byte[] pkg = new byte[63];
                             pkg[0] = 0x01;
                             pkg[1] = chip.GetWriteCmd();
-                            pkg[2] = 56;
+                            pkg[2] = pkgLen;
                             // seq counts packets, not bytes, and restarts at 0 for each chip; it
                             // wraps past 32767 packets because of the cast to short.
                             BitConverter.GetBytes((short)seq).CopyTo(pkg, 3);
                             // The last packet is padded with 0xff so that 56 bytes are always
                             // sent, even when fewer are left.
-                            Array.Fill<byte>(pkg, 0xff, 5, 56);
-                            Array.Copy(data, i, pkg, 5, Math.Min(data.Length - i, 56));
-                            UpgradeDevcie.Instance.Write(new RequestCommand(pkg)
+                            Array.Fill<byte>(pkg, 0xff, 5, pkgLen);
+                            Array.Copy(data, i, pkg, 5, Math.Min(data.Length - i, pkgLen));
+                            UpgradeDevice.Instance.Write(new RequestCommand(pkg)
                             {
                                 Callback = _ =>
                                 {
@@ -362,7 +362,7 @@ namespace SimRaceTool.SDK
                     }
                     // Status 0 is reported only when the MCU finish command is answered; no finish
                     // command is sent for the wireless chip.
-                    UpgradeDevcie.Instance.Write(new RequestCommand([0x01, Chip.MCU.GetFinishCmd(), 0x00])
+                    UpgradeDevice.Instance.Write(new RequestCommand([0x01, Chip.MCU.GetFinishCmd(), 0x00])
                     {
                         Callback = _ => status?.Invoke(0),
                         OnError = _ => status?.Invoke(2)
@@ -386,7 +386,7 @@ namespace SimRaceTool.SDK
             _ = Task.Run(async () =>
             {
                 int pkgCount = 0;
-                int pkgLen = 56;
+                const int pkgLen = 56;
                 try
                 {
                     using var resp = await HttpClient.GetAsync(Chip.WHEEL.GetUrl(), HttpCompletionOption.ResponseHeadersRead);
@@ -403,23 +403,23 @@ namespace SimRaceTool.SDK
                         await stream.WriteAsync(buffer.AsMemory(0, bytesRead));
                     }
                     var data = stream.ToArray();
-                    UpgradeDevcie.Instance.Write(new RequestCommand([0x01, Chip.WHEEL.GetEraseCmd(), 0x00])
+                    UpgradeDevice.Instance.Write(new RequestCommand([0x01, Chip.WHEEL.GetEraseCmd(), 0x00])
                     {
                         WaitTime = 5000,
                         OnError = _ => status?.Invoke(2)
                     });
                     int progressIndex = 0;
                     int seq = 0;
-                    for (int i = 0; i < data.Length; i += 56)
+                    for (int i = 0; i < data.Length; i += pkgLen)
                     {
                         byte[] pkg = new byte[63];
                         pkg[0] = 0x01;
                         pkg[1] = Chip.WHEEL.GetWriteCmd();
-                        pkg[2] = 56;
+                        pkg[2] = pkgLen;
                         BitConverter.GetBytes((short)seq).CopyTo(pkg, 3);
-                        Array.Fill<byte>(pkg, 0xff, 5, 56);
-                        Array.Copy(data, i, pkg, 5, Math.Min(data.Length - i, 56));
-                        UpgradeDevcie.Instance.Write(new RequestCommand(pkg) 
+                        Array.Fill<byte>(pkg, 0xff, 5, pkgLen);
+                        Array.Copy(data, i, pkg, 5, Math.Min(data.Length - i, pkgLen));
+                        UpgradeDevice.Instance.Write(new RequestCommand(pkg) 
                         { 
                             Callback = _ =>
                             {
@@ -432,11 +432,11 @@ namespace SimRaceTool.SDK
                     }
                     // The wheel finish command goes first, then the MCU finish command, whose
                     // reply reports success.
-                    UpgradeDevcie.Instance.Write(new RequestCommand([0x01, Chip.WHEEL.GetFinishCmd(), 0x00])
+                    UpgradeDevice.Instance.Write(new RequestCommand([0x01, Chip.WHEEL.GetFinishCmd(), 0x00])
                     {
                         OnError = _ => status?.Invoke(2)
                     });
-                    UpgradeDevcie.Instance.Write(new RequestCommand([0x01, Chip.MCU.GetFinishCmd(), 0x00])
+                    UpgradeDevice.Instance.Write(new RequestCommand([0x01, Chip.MCU.GetFinishCmd(), 0x00])
                     {
                         Callback = _ => status?.Invoke(0),
                         OnError = _ => status?.Invoke(2)
@@ -455,8 +455,8 @@ namespace SimRaceTool.SDK
         /// </summary>
         private static string GetUrl(this Chip chip)
         {
-            var vid = WorkingDevice.Instance.Device?.VendorId ?? UpgradeDevcie.Instance.Device?.VendorId;
-            var pid = WorkingDevice.Instance.Device?.ProductId ?? UpgradeDevcie.Instance.Device?.ProductId;
+            var vid = WorkingDevice.Instance.Device?.VendorId ?? UpgradeDevice.Instance.Device?.VendorId;
+            var pid = WorkingDevice.Instance.Device?.ProductId ?? UpgradeDevice.Instance.Device?.ProductId;
             switch (chip)
             {
                 case Chip.MCU:
@@ -518,17 +518,13 @@ namespace SimRaceTool.SDK
                 case Chip.WHEEL:
                     // The wheel image depends on the wheel product id in the device state, not on
                     // the base's ids.
-                    var device = WorkingDevice.Instance.DeviceState;
-                    if (device.WheelProductId is int pid1)
+                    switch (WorkingDevice.Instance.DeviceState.WheelProductId)
                     {
-                        switch (pid1)
-                        {
-                            case 40961: return "https://firmware.example/update/SimRaceTool/W_CS_R2_APP.bin";
-                            case 40963: return "https://firmware.example/update/SimRaceTool/W_DS_R2_APP.bin";
-                            case 40965: return "https://firmware.example/update/SimRaceTool/W_AS_APP.bin";
-                            case 41219: return "https://firmware.example/update/SimRaceTool/W000A_APP.bin";
-                            case 41221: return "https://firmware.example/update/SimRaceTool/W000T_APP.bin";
-                        }
+                        case 40961: return "https://firmware.example/update/SimRaceTool/W_CS_R2_APP.bin";
+                        case 40963: return "https://firmware.example/update/SimRaceTool/W_DS_R2_APP.bin";
+                        case 40965: return "https://firmware.example/update/SimRaceTool/W_AS_APP.bin";
+                        case 41219: return "https://firmware.example/update/SimRaceTool/W000A_APP.bin";
+                        case 41221: return "https://firmware.example/update/SimRaceTool/W000T_APP.bin";
                     }
                     break;
             }
@@ -541,8 +537,8 @@ namespace SimRaceTool.SDK
         /// </summary>
         private static string GetVersionUrl(this Chip chip)
         {
-            var vid = WorkingDevice.Instance.Device?.VendorId ?? UpgradeDevcie.Instance.Device?.VendorId;
-            var pid = WorkingDevice.Instance.Device?.ProductId ?? UpgradeDevcie.Instance.Device?.ProductId;
+            var vid = WorkingDevice.Instance.Device?.VendorId ?? UpgradeDevice.Instance.Device?.VendorId;
+            var pid = WorkingDevice.Instance.Device?.ProductId ?? UpgradeDevice.Instance.Device?.ProductId;
             switch (chip)
             {
                 case Chip.MCU:
@@ -600,17 +596,13 @@ namespace SimRaceTool.SDK
                     }
                     return "https://firmware.example/update/SimRaceTool/VD_582_VER.bin";
                 case Chip.WHEEL:
-                    var device = WorkingDevice.Instance.DeviceState;
-                    if (device.WheelProductId is int pid1)
+                    switch (WorkingDevice.Instance.DeviceState.WheelProductId)
                     {
-                        switch (pid1)
-                        {
-                            case 40961: return "https://firmware.example/update/SimRaceTool/W_CS_R2_VER.bin";
-                            case 40963: return "https://firmware.example/update/SimRaceTool/W_DS_R2_VER.bin";
-                            case 40965: return "https://firmware.example/update/SimRaceTool/W_AS_VER.bin";
-                            case 41219: return "https://firmware.example/update/SimRaceTool/W000A_VER.bin";
-                            case 41221: return "https://firmware.example/update/SimRaceTool/W000T_VER.bin";
-                        }
+                        case 40961: return "https://firmware.example/update/SimRaceTool/W_CS_R2_VER.bin";
+                        case 40963: return "https://firmware.example/update/SimRaceTool/W_DS_R2_VER.bin";
+                        case 40965: return "https://firmware.example/update/SimRaceTool/W_AS_VER.bin";
+                        case 41219: return "https://firmware.example/update/SimRaceTool/W000A_VER.bin";
+                        case 41221: return "https://firmware.example/update/SimRaceTool/W000T_VER.bin";
                     }
                     break;
             }

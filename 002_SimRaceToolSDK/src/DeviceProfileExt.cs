@@ -129,8 +129,8 @@ namespace SimRaceTool.SDK
         internal static RpmSettings Unpack(this RpmSettings settings, byte[] data)
         {
             settings.Count = data[5];
-            settings.TelemetryMode = (byte)(data[6] & 0x1);
-            settings.Threshold = (byte)(data[6] >> 1);
+            settings.TelemetryMode = data[6] & 0x1;
+            settings.Threshold = data[6] >> 1;
             for (int i = 0; i < settings.Count; i++)
             {               
                 // Up to 57 entries fit before reaching byte 64; larger counts throw.

@@ -18,12 +18,12 @@ namespace SimRaceTool.SDK
             // Byte 22 also counts as connected for any nonzero value.
             state.IsWheelConnected = data[22] > 0;
 
-            state.AppVersion = new Version((int)data[4], (int)data[3]);
-            state.PedalsVersion = new Version((int)data[10], (int)data[9]);
-            state.ShiftVersion = new Version((int)data[16], (int)data[15]);
-            state.HandbrakeVersion = new Version((int)data[21], (int)data[20]);
-            state.WheelVersion = new Version((int)data[26], (int)data[25]);
-            state.ConsoleVersion = new Version((int)data[31], (int)data[30]);
+            state.AppVersion = new Version(data[4], data[3]);
+            state.PedalsVersion = new Version(data[10], data[9]);
+            state.ShiftVersion = new Version(data[16], data[15]);
+            state.HandbrakeVersion = new Version(data[21], data[20]);
+            state.WheelVersion = new Version(data[26], data[25]);
+            state.ConsoleVersion = new Version(data[31], data[30]);
 
             state.PedalsProductId = BitConverter.ToUInt16(data,7);
             state.ShiftProductId = BitConverter.ToUInt16(data, 13);         

@@ -46,8 +46,7 @@ namespace SimRaceTool.SDK
                     // A shorter Buttons array keeps only its leading buttons.
                     if (index < input.Buttons.Length)
                     {
-                        var state = (data[i] & (1 << j)) != 0;
-                        input.Buttons[index] = state;
+                        input.Buttons[index] = (data[i] & (1 << j)) != 0;
                     }
                 }
             }

@@ -274,13 +274,11 @@ namespace SimRaceTool.SDK
 
                 if (buf[0] == 0x01)
                 {
-                    byte code = buf[1];
-                    switch (code)
+                    switch (buf[1])
                     {
                         case 0x81:
                             {
-                                byte cmd = buf[2];
-                                switch (cmd)
+                                switch (buf[2])
                                 {
                                     case 0x02:
                                         {

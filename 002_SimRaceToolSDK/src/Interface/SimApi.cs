@@ -27,7 +27,7 @@ namespace SimRaceTool.SDK.Interface
             switch (type)
             {
                 case DeviceType.WORKING: WorkingDevice.Instance.Filters.Add(filter); break;
-                case DeviceType.UPGRADE: UpgradeDevcie.Instance.Filters.Add(filter); break;
+                case DeviceType.UPGRADE: UpgradeDevice.Instance.Filters.Add(filter); break;
             }
         }
 
@@ -39,7 +39,7 @@ namespace SimRaceTool.SDK.Interface
             switch (type)
             {
                 case DeviceType.WORKING: WorkingDevice.Instance.SearchDevice(); break;
-                case DeviceType.UPGRADE: UpgradeDevcie.Instance.SearchDevice(); break;
+                case DeviceType.UPGRADE: UpgradeDevice.Instance.SearchDevice(); break;
             }
         }
 
@@ -221,7 +221,7 @@ namespace SimRaceTool.SDK.Interface
         /// </summary>
         public static void ExitUpgradeMode()
         {
-            UpgradeDevcie.Instance.ExitUpgradeMode();
+            UpgradeDevice.Instance.ExitUpgradeMode();
         }
     }
 }
