@@ -11,7 +11,7 @@ public partial class App
     /// <summary>
     /// Activates and displays a window, restoring it if it is minimized or maximized.
     /// </summary>
-    private const int SW_SHOWNOMAL = 1;
+    private const int SW_SHOWNORMAL = 1;
 
     /// <summary>
     /// 防止程序多次运行的互斥锁
@@ -144,7 +144,7 @@ public partial class App
             // matches.
             if (handle == IntPtr.Zero)
                 break;
-            _ = ShowWindowAsync(handle, SW_SHOWNOMAL);
+            _ = ShowWindowAsync(handle, SW_SHOWNORMAL);
             _ = SetForegroundWindow(handle);
             break;
         }

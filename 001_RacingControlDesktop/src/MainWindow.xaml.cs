@@ -13,7 +13,7 @@ public partial class MainWindow
     /// </summary>
     private bool IsMaximize;
 
-    public const int WM_DEVICECHANGED = 0x0219;
+    public const int WM_DEVICECHANGE = 0x0219;
     public const int DBT_DEVNODES_CHANGED = 0x0007;
 
     /// <summary>
@@ -187,7 +187,7 @@ public partial class MainWindow
     /// </summary>
     private IntPtr WndProc(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
     {
-        if (msg == WM_DEVICECHANGED)
+        if (msg == WM_DEVICECHANGE)
         {
             if (wParam.ToInt32() == DBT_DEVNODES_CHANGED)
             {

@@ -112,7 +112,7 @@ namespace RacingControl.Desktop.Device
         {
             // Registers each vendor/product pair as either the working device or the upgrade-mode
             // device; both types must be registered before SearchDevice can find them.
-            SimApi.AddDeviceFilter(new DeviceFilter() { vid = 4607, pid = 40965 }, DeviceType.WORKING); ;
+            SimApi.AddDeviceFilter(new DeviceFilter() { vid = 4607, pid = 40965 }, DeviceType.WORKING);
             SimApi.AddDeviceFilter(new DeviceFilter() { vid = 4607, pid = 40964 }, DeviceType.UPGRADE);
             SimApi.AddDeviceFilter(new DeviceFilter() { vid = 4607, pid = 40983 }, DeviceType.WORKING);
             SimApi.AddDeviceFilter(new DeviceFilter() { vid = 4607, pid = 40982 }, DeviceType.UPGRADE);
@@ -216,9 +216,9 @@ namespace RacingControl.Desktop.Device
         {
             SimApi.ReadMotorParameters((o) =>
             {
-                if (o is MotorParameters MotorParameters)
+                if (o is MotorParameters motorParameters)
                 {
-                    this.MotorParameters = MotorParameters;
+                    MotorParameters = motorParameters;
                 }
             });
         }
@@ -227,13 +227,13 @@ namespace RacingControl.Desktop.Device
         {
             SimApi.ReadButtonLightings(DeviceState.ButtonLightScheme, (o) =>
             {
-                if (o is WheelLightings ButtonLightings)
+                if (o is WheelLightings buttonLightings)
                 {
-                    this.ButtonLightings = ButtonLightings;
+                    ButtonLightings = buttonLightings;
                 }
                 // Scheme is set to 0 after every read, also when the result was not lightings,
                 // which then changes the previous object.
-                this.ButtonLightings.Scheme = 0;
+                ButtonLightings.Scheme = 0;
             });
         }
 
@@ -241,9 +241,9 @@ namespace RacingControl.Desktop.Device
         {
             SimApi.ReadRpmLightings((o) =>
             {
-                if (o is WheelLightings RpmLightings)
+                if (o is WheelLightings rpmLightings)
                 {
-                    this.RpmLightings = RpmLightings;
+                    RpmLightings = rpmLightings;
                 }
             });
         }
@@ -252,9 +252,9 @@ namespace RacingControl.Desktop.Device
         {
             SimApi.ReadRpmSettings((o) =>
             {
-                if (o is RpmSettings RpmSettings)
+                if (o is RpmSettings rpmSettings)
                 {
-                    this.RpmSettings = RpmSettings;
+                    RpmSettings = rpmSettings;
                 }
             });
         }
@@ -263,9 +263,9 @@ namespace RacingControl.Desktop.Device
         {
             SimApi.ReadPedalsCurve((o) =>
             {
-                if (o is PedalsCurve PedalsCurve)
+                if (o is PedalsCurve pedalsCurve)
                 {
-                    this.PedalsCurve = PedalsCurve;
+                    PedalsCurve = pedalsCurve;
                 }
             });
         }

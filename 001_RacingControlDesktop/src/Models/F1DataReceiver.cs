@@ -35,32 +35,32 @@ namespace RacingControl.Desktop.Models
                     var recv = await UDP.ReceiveAsync(cts.Token);
                     byte[] recvBuffer = recv.Buffer;
 
-                    if (recvBuffer.Length > 0 && F1Adapter.GetF1Packet(recvBuffer) is F1Packet P)
+                    if (recvBuffer.Length > 0 && F1Adapter.GetF1Packet(recvBuffer) is F1Packet f1Packet)
                     {
                         // Every per-car array is indexed by the player's car index, so only the
                         // player's values are read.
-                        byte header = P.Header.PlayerCarIndex;
+                        byte playerCarIndex = f1Packet.Header.PlayerCarIndex;
                         // dynamic lets the array property matching each packet type be read
                         // without casting to each packet class.
-                        dynamic Packet = P;
+                        dynamic packet = f1Packet;
 
-                        switch (P.Header._PacketType)
+                        switch (f1Packet.Header._PacketType)
                         {
                             case PacketType.CarTelemetry:
-                                var CarTelemetry = Packet.CarTelemetryData[header];
-                                Data.EngineRPM = (short)CarTelemetry.EngineRPM;
-                                Data.Speed = (short)CarTelemetry.Speed;
-                                Data.Gear = (byte)CarTelemetry.Gear;
+                                var carTelemetry = packet.CarTelemetryData[playerCarIndex];
+                                Data.EngineRPM = (short)carTelemetry.EngineRPM;
+                                Data.Speed = (short)carTelemetry.Speed;
+                                Data.Gear = (byte)carTelemetry.Gear;
                                 break;
                             case PacketType.CarStatus:
-                                var CarSetup = Packet.CarStatusData[header];
-                                Data.MaxRPM = (short)CarSetup.MaxRPM;
+                                var carStatus = packet.CarStatusData[playerCarIndex];
+                                Data.MaxRPM = (short)carStatus.MaxRPM;
                                 break;
                             case PacketType.LapData:
-                                var LapData = Packet.LapData[header];
-                                Data.Lap = LapData.CurrentLapNum;
-                                Data.Position = LapData.CarPosition;
-                                Data.LapTime = (int)LapData.CurrentLapTimeInMS;
+                                var lapData = packet.LapData[playerCarIndex];
+                                Data.Lap = lapData.CurrentLapNum;
+                                Data.Position = lapData.CarPosition;
+                                Data.LapTime = (int)lapData.CurrentLapTimeInMS;
                                 // Lap 0 means no lap has started, so the best time resets to 0. On
                                 // lap 1 the only figure is the last lap time. After that the
                                 // smaller time is kept, e.g. min(92000, 91500) = 91500 ms; a best
@@ -68,9 +68,9 @@ namespace RacingControl.Desktop.Models
                                 Data.BestTime = Data.Lap switch
                                 {
                                     0 => 0,
-                                    1 => (int)LapData.LastLapTimeInMS,
-                                    _ when Data.BestTime == 0 => (int)LapData.LastLapTimeInMS,
-                                    _ => Math.Min(Data.BestTime, (int)LapData.LastLapTimeInMS),
+                                    1 => (int)lapData.LastLapTimeInMS,
+                                    _ when Data.BestTime == 0 => (int)lapData.LastLapTimeInMS,
+                                    _ => Math.Min(Data.BestTime, (int)lapData.LastLapTimeInMS),
                                 };
 
                                 // Only lap data packets raise DataReceived. Telemetry and status

@@ -10,7 +10,7 @@ namespace RacingControl.Desktop.Models
         /// Holds the inner control points of a pedal curve in the unit square; the endpoints are
         /// not stored here.
         /// </summary>
-        public ObservableCollection<Point> CureveValues { get; set; } = new ObservableCollection<Point>();
+        public ObservableCollection<Point> CurveValues { get; set; } = new ObservableCollection<Point>();
 
         private bool _IsReversed;
 
@@ -35,10 +35,10 @@ namespace RacingControl.Desktop.Models
         public PedalsItemModel()
         { 
              
-            CureveValues.Add(new Point(0.2, 0.2));
-            CureveValues.Add(new Point(0.4, 0.4));
-            CureveValues.Add(new Point(0.6, 0.6));
-            CureveValues.Add(new Point(0.8, 0.8));
+            CurveValues.Add(new Point(0.2, 0.2));
+            CurveValues.Add(new Point(0.4, 0.4));
+            CurveValues.Add(new Point(0.6, 0.6));
+            CurveValues.Add(new Point(0.8, 0.8));
         }
 
     }

@@ -30,7 +30,7 @@ namespace RacingControl.Desktop.Pages
                 DeviceManager2.Instance.EnterCenterCalibration();
             };
             // 完成
-            ComplateButton.Click += (o, e) =>
+            CompleteButton.Click += (o, e) =>
             {
                 DeviceManager2.Instance.ExitCenterCalibration();
                 DialogHelper.Dismiss(this);

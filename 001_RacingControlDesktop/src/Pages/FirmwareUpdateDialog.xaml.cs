@@ -10,7 +10,7 @@ namespace RacingControl.Desktop.Pages
         /// Both actions are left to the caller; the dialog never dismisses itself.
         /// </summary>
         public Action? CloseAction { get; set; }
-        public Action? ComplateAction { get; set; }
+        public Action? CompleteAction { get; set; }
         public FirmwareUpdateDialog()
         {
             InitializeComponent();
@@ -21,7 +21,7 @@ namespace RacingControl.Desktop.Pages
             };
             BottomButton.Click += (o, e) =>
             {
-                ComplateAction?.Invoke();
+                CompleteAction?.Invoke();
             };
         }
 

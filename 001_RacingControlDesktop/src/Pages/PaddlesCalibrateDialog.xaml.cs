@@ -12,12 +12,12 @@ public partial class PaddlesCalibrateDialog : Page
     /// <summary>
     /// Run when the complete button is clicked; nothing happens if unset.
     /// </summary>
-    public Action ComplateAction { get; set; }
+    public Action CompleteAction { get; set; }
 
     public PaddlesCalibrateDialog()
     {
         InitializeComponent();
 
-        ComplateButton.Click += (o, e) => { ComplateAction?.Invoke(); };
+        CompleteButton.Click += (o, e) => { CompleteAction?.Invoke(); };
     }
 }

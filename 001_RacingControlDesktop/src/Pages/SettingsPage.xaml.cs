@@ -26,7 +26,7 @@ public partial class SettingsPage : Page
             ViewModel.IsFirmwareUpgrading = false;
             DialogHelper.Dismiss(this);
         },
-        ComplateAction = () =>
+        CompleteAction = () =>
         {
             ViewModel.IsFirmwareUpgrading = false;
             DialogHelper.Dismiss(this);

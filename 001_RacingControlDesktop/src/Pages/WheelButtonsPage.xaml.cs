@@ -52,9 +52,9 @@ public partial class WheelButtonsPage : Page
             DialogHelper.Show(this, new PaddlesCalibrateDialog()
             {
                 DataContext = ViewModel,
-                ComplateAction = () =>
+                CompleteAction = () =>
                 {
-                    ViewModel.ComplateCalibrate();
+                    ViewModel.CompleteCalibration();
                     DialogHelper.Dismiss(this);
                 }
             });

@@ -117,13 +117,13 @@ namespace RacingControl.Desktop.UserControls
         }
         private void UpdateOutside()
         {
-            double dfr = ActualWidth / 2;
-            double c = ActualHeight / 2;
+            double cx = ActualWidth / 2;
+            double cy = ActualHeight / 2;
             // The thumb travels on a circle 12 units inside the smaller half-dimension;
             // subtracting 90 undoes the offset used when picking.
-            double r = Math.Min(dfr, c) - 12;
+            double r = Math.Min(cx, cy) - 12;
             double angle = (H - 90) * Math.PI / 180;
-            Point pos = new Point(dfr + r * Math.Cos(angle), c + r * Math.Sin(angle));
+            Point pos = new Point(cx + r * Math.Cos(angle), cy + r * Math.Sin(angle));
             var margin = OutsideThumb.Margin;
             margin.Left = pos.X - OutsideThumb.ActualWidth / 2;
             margin.Top = pos.Y - OutsideThumb.ActualHeight / 2;

@@ -62,14 +62,14 @@ namespace RacingControl.Desktop.UserControls
                         Panel.SetZIndex(t, 0);
                     }
 
-                    CurevePath.IsEnabled = false;
+                    CurvePath.IsEnabled = false;
                     Command?.Execute(null);
                 };
             }
 
             // The segments are kept so points can move in place; this assumes the first figure in
             // the markup is the curve.
-            if (CurevePath.Data is PathGeometry geometry && geometry.Figures[0] is PathFigure figure)
+            if (CurvePath.Data is PathGeometry geometry && geometry.Figures[0] is PathFigure figure)
             {
                 StrokeSegments = figure.Segments;
             }
@@ -79,18 +79,16 @@ namespace RacingControl.Desktop.UserControls
                 FillSegments = path.Segments;
             }
 
-            CureveButton1.Click += (o, e) => { SetPresetCureve(0); };
-            CureveButton2.Click += (o, e) => { SetPresetCureve(1); };
-            CureveButton3.Click += (o, e) => { SetPresetCureve(2); };
-            CureveButton4.Click += (o, e) => { SetPresetCureve(3); };
+            CurveButton1.Click += (o, e) => { SetPresetCurve(0); };
+            CurveButton2.Click += (o, e) => { SetPresetCurve(1); };
+            CurveButton3.Click += (o, e) => { SetPresetCurve(2); };
+            CurveButton4.Click += (o, e) => { SetPresetCurve(3); };
 
             // Placement needs ActualWidth and ActualHeight, which are zero before layout, so it
             // waits for Loaded.
             Loaded += (o, e) =>
             {
-                var vm = DataContext;
-
-                if (vm is PedalsItemModel model)
+                if (DataContext is PedalsItemModel model)
                 {
                     // Added on each Loaded and removed on Unloaded, so one handler is attached
                     // while the control is loaded.
@@ -99,11 +97,11 @@ namespace RacingControl.Desktop.UserControls
                         if (ev.PropertyName == nameof(PedalsItemModel.InputValue))
                         {
 
-                            if (CureveRectPanel.Clip is RectangleGeometry cliprect)
+                            if (CurveRectPanel.Clip is RectangleGeometry cliprect)
                             {
                                 // InputValue is read as 0 to 100, e.g. 50 on a 200 wide panel
                                 // reveals the fill up to x = 100.
-                                cliprect.Rect = new Rect(0, 0, CureveRectPanel.ActualWidth * model.InputValue / 100, CureveRectPanel.ActualHeight);
+                                cliprect.Rect = new Rect(0, 0, CurveRectPanel.ActualWidth * model.InputValue / 100, CurveRectPanel.ActualHeight);
                             }
                         }
                     };
@@ -112,10 +110,10 @@ namespace RacingControl.Desktop.UserControls
                     {
                         var t = Thumbs[i];
 
-                        // CureveValues are fractions of the panel with Y measured from the bottom,
+                        // CurveValues are fractions of the panel with Y measured from the bottom,
                         // e.g. (0.4, 0.6) on 200 by 200 gives left 80, bottom 120.
-                        double left = model.CureveValues[i].X * CurevePanel.ActualWidth;
-                        double bottom = model.CureveValues[i].Y * CurevePanel.ActualHeight;
+                        double left = model.CurveValues[i].X * CurvePanel.ActualWidth;
+                        double bottom = model.CurveValues[i].Y * CurvePanel.ActualHeight;
 
                         var margin = t.Margin;
                         // Margins place the thumb's centre on the point, so half its size is taken
@@ -126,7 +124,7 @@ namespace RacingControl.Desktop.UserControls
 
                         // Geometry Y grows downward, so the bottom offset is turned over: bottom
                         // 120 becomes y 80.
-                        Point point = new Point(left, CurevePanel.ActualHeight - bottom);
+                        Point point = new Point(left, CurvePanel.ActualHeight - bottom);
 
                         if (FillSegments?[i + 1] is LineSegment fillSegment)
                         {
@@ -139,9 +137,9 @@ namespace RacingControl.Desktop.UserControls
                         }
                     }
 
-                    if (CureveRectPanel.Clip is RectangleGeometry cliprect2)
+                    if (CurveRectPanel.Clip is RectangleGeometry cliprect2)
                     {
-                        cliprect2.Rect = new Rect(0, 0, CureveRectPanel.ActualWidth * model.InputValue / 100, CureveRectPanel.ActualHeight);
+                        cliprect2.Rect = new Rect(0, 0, CurveRectPanel.ActualWidth * model.InputValue / 100, CurveRectPanel.ActualHeight);
                     }
                 }
             };
@@ -158,7 +156,7 @@ namespace RacingControl.Desktop.UserControls
             {
                 if (t.Tag is int i)
                 {
-                    CurevePath.IsEnabled = true;
+                    CurvePath.IsEnabled = true;
                     Panel.SetZIndex(t, 1);
 
                     double left = t.Margin.Left;
@@ -171,11 +169,11 @@ namespace RacingControl.Desktop.UserControls
                     // ordered in X and Y; the end thumbs may go half their size past the panel,
                     // letting their centres reach 0 and the full size.
                     double minLeft = i > 0 ? Thumbs[i - 1].Margin.Left : -t.ActualWidth / 2;
-                    double maxLeft = i < Thumbs.Length - 1 ? Thumbs[i + 1].Margin.Left : CurevePanel.ActualWidth - t.ActualWidth / 2;
+                    double maxLeft = i < Thumbs.Length - 1 ? Thumbs[i + 1].Margin.Left : CurvePanel.ActualWidth - t.ActualWidth / 2;
                     left = Math.Max(minLeft, Math.Min(maxLeft, left));
 
                     double minBottom = i > 0 ? Thumbs[i - 1].Margin.Bottom : -t.ActualHeight / 2;
-                    double maxBottom = i < Thumbs.Length - 1 ? Thumbs[i + 1].Margin.Bottom : CurevePanel.ActualHeight - t.ActualHeight / 2;
+                    double maxBottom = i < Thumbs.Length - 1 ? Thumbs[i + 1].Margin.Bottom : CurvePanel.ActualHeight - t.ActualHeight / 2;
                     bottom = Math.Max(minBottom, Math.Min(maxBottom, bottom));
 
                     var margin = t.Margin;
@@ -184,7 +182,7 @@ namespace RacingControl.Desktop.UserControls
                     t.Margin = margin;
 
                     // Turns the clamped margin back into the thumb centre in geometry space.
-                    Point point = new Point(left + t.ActualWidth / 2, CurevePanel.ActualHeight - bottom - t.ActualHeight / 2);
+                    Point point = new Point(left + t.ActualWidth / 2, CurvePanel.ActualHeight - bottom - t.ActualHeight / 2);
 
                     if (FillSegments?[i + 1] is LineSegment fillSegment)
                     {
@@ -200,13 +198,13 @@ namespace RacingControl.Desktop.UserControls
                     {
                         // Stores the centre as a fraction of the panel, the same form the Loaded
                         // pass reads.
-                        model.CureveValues[i] = new Point((left + t.ActualWidth / 2) / CurevePanel.ActualWidth, (bottom + t.ActualHeight / 2) / CurevePanel.ActualHeight);
+                        model.CurveValues[i] = new Point((left + t.ActualWidth / 2) / CurvePanel.ActualWidth, (bottom + t.ActualHeight / 2) / CurvePanel.ActualHeight);
                     }
                 }
             }
         }
 
-        private void SetPresetCureve(int type)
+        private void SetPresetCurve(int type)
         {
             for (int i = 0; i < Thumbs.Length; i++)
             {
@@ -233,8 +231,8 @@ namespace RacingControl.Desktop.UserControls
                         break;
                 }
 
-                double left = CurevePanel.ActualWidth * xr;
-                double bottom = CurevePanel.ActualHeight * yr;
+                double left = CurvePanel.ActualWidth * xr;
+                double bottom = CurvePanel.ActualHeight * yr;
 
                 var margin = t.Margin;
                 margin.Left = left - t.ActualWidth / 2;
@@ -243,10 +241,10 @@ namespace RacingControl.Desktop.UserControls
 
                 if (DataContext is PedalsItemModel model)
                 {
-                    model.CureveValues[i] = new Point(xr, yr);
+                    model.CurveValues[i] = new Point(xr, yr);
                 }
 
-                Point point = new Point(left, CurevePanel.ActualHeight - bottom);
+                Point point = new Point(left, CurvePanel.ActualHeight - bottom);
 
                 if (FillSegments?[i + 1] is LineSegment fillSegment)
                 {

@@ -20,27 +20,27 @@ internal class PedalsViewModel
         WriteCommand = new DelegateCommand(() =>
         {
             // 写入踏板反转
-            PedalsCurve.ClutchReverse = ClutchModel.IsReversed != false ? 1 : 0;
-            PedalsCurve.BrakeReverse = BrakeModel.IsReversed != false ? 1 : 0;
-            PedalsCurve.ThrottleReverse = ThrottleModel.IsReversed != false ? 1 : 0;
+            PedalsCurve.ClutchReverse = ClutchModel.IsReversed ? 1 : 0;
+            PedalsCurve.BrakeReverse = BrakeModel.IsReversed ? 1 : 0;
+            PedalsCurve.ThrottleReverse = ThrottleModel.IsReversed ? 1 : 0;
             // 写入踏板曲线
-            for (var i = 0; i < ClutchModel.CureveValues.Count; i++)
+            for (var i = 0; i < ClutchModel.CurveValues.Count; i++)
             {
                 // Maps 0..1 to 0..65535 with truncation, so 0.5 becomes 32767.
-                var x = (int)(ClutchModel.CureveValues[i].X * 65535);
-                var y = (int)(ClutchModel.CureveValues[i].Y * 65535);
+                var x = (int)(ClutchModel.CurveValues[i].X * 65535);
+                var y = (int)(ClutchModel.CurveValues[i].Y * 65535);
                 PedalsCurve.ClutchCureve[i] = new(x, y);
             }
-            for (var i = 0; i < BrakeModel.CureveValues.Count; i++)
+            for (var i = 0; i < BrakeModel.CurveValues.Count; i++)
             {
-                var x = (int)(BrakeModel.CureveValues[i].X * 65535);
-                var y = (int)(BrakeModel.CureveValues[i].Y * 65535);
+                var x = (int)(BrakeModel.CurveValues[i].X * 65535);
+                var y = (int)(BrakeModel.CurveValues[i].Y * 65535);
                 PedalsCurve.BrakeCureve[i] = new(x, y);
             }
-            for (var i = 0; i < ThrottleModel.CureveValues.Count; i++)
+            for (var i = 0; i < ThrottleModel.CurveValues.Count; i++)
             {
-                var x = (int)(ThrottleModel.CureveValues[i].X * 65535);
-                var y = (int)(ThrottleModel.CureveValues[i].Y * 65535);
+                var x = (int)(ThrottleModel.CurveValues[i].X * 65535);
+                var y = (int)(ThrottleModel.CurveValues[i].Y * 65535);
                 PedalsCurve.ThrottleCureve[i] = new(x, y);
             }
             // All three pedals are sent in one call, only after every array is filled.
@@ -70,27 +70,27 @@ internal class PedalsViewModel
         ClutchModel.IsReversed = PedalsCurve.ClutchReverse == 1;
         BrakeModel.IsReversed = PedalsCurve.BrakeReverse == 1;
         ThrottleModel.IsReversed = PedalsCurve.ThrottleReverse == 1;
-        for (var i = 0; i < ClutchModel.CureveValues.Count; i++)
+        for (var i = 0; i < ClutchModel.CurveValues.Count; i++)
         {
             var point = PedalsCurve.ClutchCureve[i];
             // Inverse of the write scaling, so 32767 reads back as about 0.49999.
             var x = (point.X & 0xFFFF) / (double)0xFFFF;
             var y = (point.Y & 0xFFFF) / (double)0xFFFF;
-            ClutchModel.CureveValues[i] = new(x, y);
+            ClutchModel.CurveValues[i] = new(x, y);
         }
-        for (var i = 0; i < BrakeModel.CureveValues.Count; i++)
+        for (var i = 0; i < BrakeModel.CurveValues.Count; i++)
         {
             var point = PedalsCurve.BrakeCureve[i];
             var x = (point.X & 0xFFFF) / (double)0xFFFF;
             var y = (point.Y & 0xFFFF) / (double)0xFFFF;
-            BrakeModel.CureveValues[i] = new(x, y);
+            BrakeModel.CurveValues[i] = new(x, y);
         }
-        for (var i = 0; i < ThrottleModel.CureveValues.Count; i++)
+        for (var i = 0; i < ThrottleModel.CurveValues.Count; i++)
         {
             var point = PedalsCurve.ThrottleCureve[i];
             var x = (point.X & 0xFFFF) / (double)0xFFFF;
             var y = (point.Y & 0xFFFF) / (double)0xFFFF;
-            ThrottleModel.CureveValues[i] = new(x, y);
+            ThrottleModel.CurveValues[i] = new(x, y);
         }
     }
 }

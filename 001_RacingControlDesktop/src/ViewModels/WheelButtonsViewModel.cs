@@ -202,8 +202,8 @@ namespace RacingControl.Desktop.ViewModels
                 if (e.PropertyName == nameof(DeviceManager2.InputData))
                 {
                     // Only the low 16 bits of the paddle readings are kept.
-                    LP = (int)DeviceManager2.Instance.InputData.LP & 0xFFFF;
-                    RP = (int)DeviceManager2.Instance.InputData.RP & 0xFFFF;
+                    LP = DeviceManager2.Instance.InputData.LP & 0xFFFF;
+                    RP = DeviceManager2.Instance.InputData.RP & 0xFFFF;
                 }
 
                 if (e.PropertyName == nameof(DeviceManager2.ButtonLightings))
@@ -214,8 +214,8 @@ namespace RacingControl.Desktop.ViewModels
 
             UpdateData();
 
-            LP = (int)DeviceManager2.Instance.InputData.LP & 0xFFFF;
-            RP = (int)DeviceManager2.Instance.InputData.RP & 0xFFFF;
+            LP = DeviceManager2.Instance.InputData.LP & 0xFFFF;
+            RP = DeviceManager2.Instance.InputData.RP & 0xFFFF;
         }
 
         private void UpdateData()
@@ -249,8 +249,7 @@ namespace RacingControl.Desktop.ViewModels
 
         private void SavePresets()
         {
-            var v = JsonConvert.SerializeObject(Presets);
-            Settings.Default.PresetColors = v;
+            Settings.Default.PresetColors = JsonConvert.SerializeObject(Presets);
             Settings.Default.Save();
         }
 
@@ -288,7 +287,7 @@ namespace RacingControl.Desktop.ViewModels
             DeviceManager2.Instance.EnterPaddlesCalibration();
         }
 
-        public void ComplateCalibrate()
+        public void CompleteCalibration()
         {
             DeviceManager2.Instance.ExitPaddlesCalibration();
         }

@@ -212,17 +212,17 @@ namespace RacingControl.Desktop.ViewModels
             var opts = DeviceManager2.Instance.RpmSettings;
             for (int i = 0; i < Lamps.Count; ++i)
             {
-                var data = Lamps[i];
+                var lamp = Lamps[i];
 
                 if (i < opts.Count)
                 {
-                    data.Value = opts.PercentList[i];
+                    lamp.Value = opts.PercentList[i];
                 }
 
                 if (i < lights.Count)
                 {
                     var color = lights.Colors[i];
-                    data.Color = Color.FromRgb(color.R, color.G, color.B);
+                    lamp.Color = Color.FromRgb(color.R, color.G, color.B);
                 }
             }
         }
@@ -252,8 +252,7 @@ namespace RacingControl.Desktop.ViewModels
 
         private void SavePresets()
         {
-            var v = JsonConvert.SerializeObject(Presets);
-            RacingControl.Desktop.Properties.Settings.Default.PresetColors = v;
+            RacingControl.Desktop.Properties.Settings.Default.PresetColors = JsonConvert.SerializeObject(Presets);
             RacingControl.Desktop.Properties.Settings.Default.Save();
         }
 
