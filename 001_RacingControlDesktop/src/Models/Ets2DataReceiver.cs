@@ -64,14 +64,14 @@ internal class Ets2DataReceiver : GameDataReceiver
                     var size = Marshal.SizeOf(typeof(Ets2Data));
                     // The buffer is pinned so its address stays fixed while PtrToStructure reads
                     // it; it is freed after the fields are copied.
-                    var pointer = GCHandle.Alloc(reader.ReadBytes(size), GCHandleType.Pinned);
-                    var data = (Ets2Data?)Marshal.PtrToStructure(pointer.AddrOfPinnedObject(), typeof(Ets2Data));
+                    var handle = GCHandle.Alloc(reader.ReadBytes(size), GCHandleType.Pinned);
+                    var data = (Ets2Data?)Marshal.PtrToStructure(handle.AddrOfPinnedObject(), typeof(Ets2Data));
                     // Speed is scaled by 3.6, e.g. 20 gives 72.
                     Data.Speed = (short)((data?.speed ?? 0) * 3.6);
                     Data.MaxRPM = (short)(data?.engineRpmMax ?? 0);
                     Data.EngineRPM = (short)(data?.engineRpm ?? 0);
                     Data.Gear = (byte)(data?.gear ?? 0);
-                    pointer.Free();
+                    handle.Free();
                 }
             DataReceived?.Invoke(Data);
             // Polls about 33 times a second, publishing the last values even when the mapping is

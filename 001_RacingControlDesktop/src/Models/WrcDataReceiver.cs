@@ -18,10 +18,10 @@ namespace RacingControl.Desktop.Models
         {
             try
             {
-                string paths = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments) + @"\My Games\WRCG\UserSettings.cfg";
-                if (File.Exists(paths))
+                string path = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments) + @"\My Games\WRCG\UserSettings.cfg";
+                if (File.Exists(path))
                 {
-                    string[] lines = File.ReadAllLines(paths);
+                    string[] lines = File.ReadAllLines(path);
                     // Only lines that already start with these keys are replaced; a key absent
                     // from an existing file is not added.
                     for (int i = lines.Length - 1; i >= 0; i--)
@@ -46,14 +46,14 @@ namespace RacingControl.Desktop.Models
                         }
                     }
 
-                    File.WriteAllLines(paths, lines);
+                    File.WriteAllLines(path, lines);
                 }
                 else
                 {
                     // When the file is missing, a new one holds just the four telemetry settings,
                     // with a rate of 60; a missing folder throws and is swallowed.
-                    File.Create(paths).Close();
-                    File.WriteAllLines(paths, new string[] {
+                    File.Create(path).Close();
+                    File.WriteAllLines(path, new string[] {
                         "WRC.Telemetry.TelemetryRate = 60;",
                         "WRC.Telemetry.TelemetryAdress = \"127.0.0.1\";",
                         "WRC.Telemetry.EnableTelemetry = true;",
